@@ -554,7 +554,7 @@ namespace ComTerminal
 
                 X_tagLbl.X_Reset(lblPCrssi);
                 X_tagBtn.X_Reset(btn);
-                clsCom.WifiLoopState = Util.E_loopState.Stopped;
+                clsCom.WifiLoopState = Util.E_loopState.off;
                 return rtn;
             }
 
@@ -571,13 +571,13 @@ namespace ComTerminal
 
             for (int i = 0; i < 10; i++)
             {
-                if (clsCom.WifiLoopState == Util.E_loopState.Started)      //UdpQ_Rx_Loop
+                if (clsCom.WifiLoopState == Util.E_loopState.run)      //UdpQ_Rx_Loop
                     break;
                 await Task.Delay(9);
             }
 
-            if (clsCom.WifiLoopState != Util.E_loopState.Started)
-                r("WiFi loop failed to start");
+            if (clsCom.WifiLoopState != Util.E_loopState.run)
+                return r("WiFi loop failed to start");
 
             Stopwatch sw = Stopwatch.StartNew();
 
@@ -643,7 +643,7 @@ namespace ComTerminal
         {
             Queue<Packet> lastPacket = new();
 
-            while (clsCom.WifiLoopState == Util.E_loopState.Started)
+            while (clsCom.WifiLoopState == Util.E_loopState.run)
             {
                 await Task.Delay(100);
                 txt_debug.Text = clsCom.dicWiFiRx.Count().ToString();

@@ -426,7 +426,7 @@ namespace SelleLin
                 return id<T>("end index out of bounds");
             if (start > end)
                 return id<T>("start > end index");
-            return sourceA[start..(end+1)];
+            return sourceA.Skip(start).Take(end - start + 1).ToArray();
         }
 
         public static int ArrayFind(DistUOM tVal, DistUOM[] valA, ROUNDING rnd = ROUNDING.close)
@@ -859,7 +859,7 @@ namespace SelleLin
             string cleanedKey = key.Substring(0, i);
             // int.Parse runs only after the scan has shown that everything after the dot is
             // digits. "Gain.12" gives ("Gain", 12), and "Gain" gives ("Gain", 0).
-            int channel = int.Parse(key.AsSpan(i + 1));
+            int channel = int.Parse(key.Substring(i + 1));
             return (cleanedKey, channel);
         }
         public static string keyToValX(string key, List<string> lst, bool msgbox)

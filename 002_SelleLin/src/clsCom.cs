@@ -12,7 +12,7 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Channels;
-using static ComUtil;
+using static SelleLin.ComUtil;
 
 namespace SelleLin;
 public class clsCom
@@ -29,6 +29,21 @@ public class clsCom
     public clsComConnect Connect;
     public E_OpenState openState { get; set; }
     public enum E_OpenState { Closed, Opening, Open, Closing }
+    public clsCom()
+    {
+        Connect = new clsComConnect();
+        ftdi = new FTDI();
+    }
+    public clsCom(ComboBox cmb, ComboBox? cmbBPS = null) : this()
+    {
+        Connect = new clsComConnect(cmb);
+        if (cmbBPS != null)
+            Connect.BPS = cmbBPSrd(cmbBPS);
+    }
+    public clsCom(clsComConnect comcon) : this()
+    {
+        Connect = new clsComConnect(comcon);
+    }
     public override string ToString()
     {
         return Connect.Name; // just for combo boxes at the moment ....
@@ -98,7 +113,7 @@ public class clsCom
             }
             return rtn;
         }
-        if (WifiLoopState != Util.E_loopState.None) 
+        if (WifiLoopState != Util.E_loopState.off) 
             return false;
         WifiLoopState = Util.E_loopState.start;
         dicWiFiRx.Clear();
@@ -417,13 +432,10 @@ public class clsCom
                 break;
             case eComTypes.FTDI:
                 written = 0;
-                if( offSet == 0 )
-                    ftstatus = ftdi.Write(data, data.Length, ref written);
-                else
-                    ftstatus = ftdi.Write(data[offSet..], data.Length - offSet, ref written);
+                ftstatus = ftdi.Write(data.Skip(offSet).Take(bytesToSend).ToArray(), bytesToSend, ref written);
                 if (ftstatus != FTDI.FT_STATUS.FT_OK)
                     return 1;
-                if (written < (data.Length - offSet))
+                if (written < bytesToSend)
                     return 1;
                 break;
             default:
@@ -800,7 +812,7 @@ public class clsCom
         {
             if( bpackState != E_bPacketState.off)
             {
-                TimeSpan ts = Stopwatch.GetElapsedTime(TOstart);
+                TimeSpan ts = TimeSpan.FromSeconds((Stopwatch.GetTimestamp() - TOstart) / (double)Stopwatch.Frequency);
                 if (ts.TotalMilliseconds > 1000)
                     bpackState = E_bPacketState.off;
             }

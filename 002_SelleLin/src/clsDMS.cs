@@ -181,6 +181,23 @@ namespace SelleLin
         public bool configInitialized { get; set; }    //allow check that config has been loaded
         private bool calsReloaded_ { get; set; }         //indicate that calibration table has changed
 
+        public clsDMS()
+        {
+            this.Com = new clsCom();
+            this.C = new clsConfigDMS();
+            this.C.initKVprop();
+            this.qT = new ConcurrentQueue<clsT>();
+            this.qThistory = new ConcurrentQueue<clsT>();
+            this.qTlast = Channel.CreateUnbounded<clsT>();
+            this.dCalTablesA = new Dictionary<int, clsCalTable>[new clsT().chA.Length];
+            for (int i = 0; i < this.dCalTablesA.Length; i++)
+            {
+                this.dCalTablesA[i] = new Dictionary<int, clsCalTable>();
+            }
+            this.swStreamCheck = Stopwatch.StartNew();
+            this.Tui = new clsT();
+        }
+
         public clsDMS(ComboBox? cmb, ComboBox? cmbBPS = null) : this()
         {
             this.Com = new clsCom(cmb,cmbBPS);
@@ -917,7 +934,7 @@ namespace SelleLin
             
             while (attempts>0)
             {
-                rtn.strCLI = X_util.X_Index(await RxCLI(1,TOms));
+                rtn.strCLI = X_util.X_Index(await RxCLI(1,TOms), 0, "");
                 if (rtn.strCLI == null || rtn.strCLI == "")
                 {
                     if (!this.TxCLI("stop"))
@@ -939,7 +956,7 @@ namespace SelleLin
 
                 rtn.lstCLI = Util.lineSplit(rtn.strCLI);
                 //responses that do not match the command are skipped
-                if (X_util.X_SafeGet(rtn.lstCLI) == cmdRtn) return rtn;
+                if (X_util.X_SafeGet(rtn.lstCLI, 0) == cmdRtn) return rtn;
             }
             rtn.Err = true;
 
@@ -1127,7 +1144,7 @@ namespace SelleLin
         public int TxtToCalTble(string txt, out clsCalTable cal, clsUOM.E_UOM uom = clsUOM.E_UOM.mI)
         {
             // Split into non-empty lines
-            var lines = txt.Split('\n', StringSplitOptions.RemoveEmptyEntries)
+            var lines = txt.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries)
                            .Where(line => !string.IsNullOrWhiteSpace(line))
                            .ToArray();
 
@@ -1369,7 +1386,7 @@ namespace SelleLin
             for (int i = 0; i <= l1.Count - 2; i += 2)
             {
                 string key = l1[i].Trim();
-                if (Enum.TryParse<E_Key>(Util.ExtractChannel(key).rk, out var fK))
+                if (Enum.TryParse<E_Key>(Util.ExtractChannel(key).cleanedKey, out var fK))
                 {
                     var kp = this.C.dKVprop[fK];
                     if (kp.type == E_kVtype.i)
@@ -1411,7 +1428,7 @@ namespace SelleLin
         /// </summary>
         public async Task<clsT> NewTargetReady(int cnt = 3, int timeOut = 2000)
         {
-            this.qT.Clear(); //remove items already in queue
+            this.qT.X_Clear(); //remove items already in queue
 
             var sw = Stopwatch.StartNew();
             while (sw.ElapsedMilliseconds < timeOut)

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
-using static clsUOM;
-using static clsDMS;
+using static SelleLin.clsUOM;
+using static SelleLin.clsDMS;
 
 namespace SelleLin;
 

@@ -314,7 +314,7 @@ public class clsConfigDMS
                 val = vWr.D().ToString("G7",CultureInfo.InvariantCulture);
                 break;
             case E_kVtype.dist:
-                val = vWr.dist().ToStr();
+                val = vWr.dist().ToStr(E_UOM.mm);
                 break;
             case E_kVtype.uom:
                 val = vWr.uom().ToString();

@@ -1,0 +1,193 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO.Ports;
+using System.Reflection;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests;
+
+/// <summary>
+/// One STA thread with a Windows Forms message loop for every test: bodies run there with the
+/// Windows Forms synchronization context, as the program runs its handlers. A timer on it closes
+/// every message box (keeping its text in Messages) and answers file dialogs with FileAnswer.
+/// </summary>
+public static class UI
+{
+    static readonly SynchronizationContext ctx;
+    public static readonly ConcurrentQueue<string> Messages = new();
+    /// <summary>File name typed into the next file dialog; null cancels it.</summary>
+    public static string? FileAnswer;
+
+    static UI()
+    {
+        var ready = new ManualResetEventSlim();
+        SynchronizationContext? c = null;
+        var t = new Thread(() =>
+        {
+            var keep = new Control();
+            keep.CreateControl();
+            c = new WindowsFormsSynchronizationContext();
+            SynchronizationContext.SetSynchronizationContext(c);
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (_, _) => CloseDialogs();
+            timer.Start();
+            ready.Set();
+            Application.Run();
+        });
+        t.SetApartmentState(ApartmentState.STA);
+        t.IsBackground = true;
+        t.Start();
+        ready.Wait();
+        ctx = c!;
+    }
+
+    static void CloseDialogs()
+    {
+        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+        {
+            string type = f.GetType().Name;
+            if (type == "MessageBoxForm")
+            {
+                var field = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                Messages.Enqueue(field?.GetValue(f) as string ?? f.Text);
+                f.BeginInvoke(new Action(() => { f.DialogResult = DialogResult.OK; f.Close(); }));
+            }
+            else if (type == "FileDialogForm")
+                f.BeginInvoke(new Action(() => AnswerFileDialog(f)));
+        }
+    }
+
+    static void AnswerFileDialog(Form f)
+    {
+        object dialog = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(f)!;
+        if (FileAnswer == null)
+        {
+            dialog.GetType().GetMethod("CancelButton_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, [null, EventArgs.Empty]);
+            return;
+        }
+        var box = (Control)Fld(dialog, "fileNameComboBox");
+        box.Text = FileAnswer;
+        FileAnswer = null;
+        dialog.GetType().GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, [null, EventArgs.Empty]);
+    }
+
+    /// <summary>Runs body on the UI thread and waits for it; its exceptions come back here.</summary>
+    public static void Run(Func<Task> body, int timeoutMs = 60000)
+    {
+        var tcs = new TaskCompletionSource<bool>();
+        ctx.Post(async _ =>
+        {
+            try { await body(); tcs.SetResult(true); }
+            catch (Exception e) { tcs.SetException(e); }
+        }, null);
+        if (!tcs.Task.Wait(timeoutMs))
+            throw new TimeoutException("UI body did not finish");
+        tcs.Task.GetAwaiter().GetResult();
+    }
+
+    public static void Run(Action body) => Run(() => { body(); return Task.CompletedTask; });
+
+    /// <summary>Takes the message-box texts shown so far.</summary>
+    public static List<string> TakeMessages()
+    {
+        var l = new List<string>();
+        while (Messages.TryDequeue(out var m)) l.Add(m);
+        return l;
+    }
+
+    /// <summary>Waits on the UI thread until cond holds or timeoutMs passes.</summary>
+    public static async Task<bool> Until(Func<bool> cond, int timeoutMs = 5000)
+    {
+        var sw = Stopwatch.StartNew();
+        while (!cond())
+        {
+            if (sw.ElapsedMilliseconds > timeoutMs) return false;
+            await Task.Delay(10);
+        }
+        return true;
+    }
+
+    /// <summary>A field of an object by name, public or not (the Designer's controls are private).</summary>
+    public static object Fld(object o, string name)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+            if (f != null) return f.GetValue(o)!;
+        }
+        throw new MissingFieldException(o.GetType().Name, name);
+    }
+
+    public static T Fld<T>(object o, string name) => (T)Fld(o, name);
+
+    /// <summary>Calls a method by name, public or not.</summary>
+    public static object? Call(object o, string name, params object?[] args)
+    {
+        for (var t = o.GetType(); t != null; t = t.BaseType)
+        {
+            var m = t.GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                     .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+            if (m != null) return m.Invoke(o, args);
+        }
+        throw new MissingMethodException(o.GetType().Name, name);
+    }
+}
+
+/// <summary>
+/// A pseudo-terminal pair made by socat: the program side is linked as /dev/ttyUSB&lt;n&gt; (so
+/// Mono lists it), and the test plays the device on the other end through Port, or the other end
+/// runs a command (the DMS stand-in).
+/// </summary>
+public sealed class Pty : IDisposable
+{
+    readonly Process socat;
+    readonly string peer;
+    public string Dev { get; }
+    public SerialPort? Port { get; }
+
+    public Pty(int n, string? exec = null)
+    {
+        Dev = "/dev/ttyUSB" + n;
+        peer = "/tmp/ttyPeer" + n;
+        File.Delete(Dev);
+        File.Delete(peer);
+        string other = exec == null ? $"pty,raw,echo=0,link={peer}" : $"EXEC:\"{exec}\",pty,raw,echo=0";
+        socat = Process.Start(new ProcessStartInfo("socat", $"pty,raw,echo=0,link={Dev} {other}") { UseShellExecute = false })!;
+        var sw = Stopwatch.StartNew();
+        while (!(File.Exists(Dev) && (exec != null || File.Exists(peer))) && sw.ElapsedMilliseconds < 5000)
+            Thread.Sleep(20);
+        if (exec == null)
+        {
+            Port = new SerialPort(peer, 19200) { ReadTimeout = 2000, NewLine = "\n" };
+            Port.Open();
+        }
+    }
+
+    /// <summary>Bytes the program sent, waiting up to timeoutMs for count of them.</summary>
+    public byte[] Read(int count, int timeoutMs = 2000)
+    {
+        var l = new List<byte>();
+        var sw = Stopwatch.StartNew();
+        while (l.Count < count && sw.ElapsedMilliseconds < timeoutMs)
+        {
+            if (Port!.BytesToRead > 0) l.Add((byte)Port.ReadByte());
+            else Thread.Sleep(2);
+        }
+        return l.ToArray();
+    }
+
+    public string ReadText(int count, int timeoutMs = 2000) => new string(Read(count, timeoutMs).Select(b => (char)b).ToArray());
+
+    public void Write(string s) => Port!.Write(s);
+
+    public void Write(byte[] b) => Port!.Write(b, 0, b.Length);
+
+    public void Dispose()
+    {
+        try { Port?.Close(); } catch (Exception) { }
+        try { socat.Kill(); socat.WaitForExit(2000); } catch (Exception) { }
+        File.Delete(Dev);
+        File.Delete(peer);
+    }
+}
