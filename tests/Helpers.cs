@@ -53,23 +53,23 @@ public static class UI
                 Messages.Enqueue(field?.GetValue(f) as string ?? f.Text);
                 f.BeginInvoke(new Action(() => { f.DialogResult = DialogResult.OK; f.Close(); }));
             }
-            else if (type == "FileDialogForm")
+            else if (type == "DialogForm")
                 f.BeginInvoke(new Action(() => AnswerFileDialog(f)));
         }
     }
 
     static void AnswerFileDialog(Form f)
     {
-        object dialog = f.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(f)!;
+        object dialog = Fld(f, "owner");
         if (FileAnswer == null)
         {
-            dialog.GetType().GetMethod("CancelButton_Click", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, [null, EventArgs.Empty]);
+            Call(dialog, "OnClickCancelButton", null, EventArgs.Empty);
             return;
         }
         var box = (Control)Fld(dialog, "fileNameComboBox");
         box.Text = FileAnswer;
         FileAnswer = null;
-        dialog.GetType().GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(dialog, [null, EventArgs.Empty]);
+        Call(dialog, "OnClickOpenSaveButton", null, EventArgs.Empty);
     }
 
     /// <summary>Runs body on the UI thread and waits for it; its exceptions come back here.</summary>
@@ -163,6 +163,10 @@ public sealed class Pty : IDisposable
             Port.Open();
         }
     }
+
+    /// <summary>A pair whose other end runs the DMS sensor stand-in, with a target at distanceMm.</summary>
+    public static Pty Dms(int n, double distanceMm = 5)
+        => new(n, $"mono {Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DmsSensor.exe")} {distanceMm.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
 
     /// <summary>Bytes the program sent, waiting up to timeoutMs for count of them.</summary>
     public byte[] Read(int count, int timeoutMs = 2000)

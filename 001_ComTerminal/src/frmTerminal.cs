@@ -488,8 +488,8 @@ namespace ComTerminal
 
             foreach (Control txt in txtTX)
             {
-                // Boxes whose name starts with "txtTXx" keep their text.
-                if (!txt.Name.StartsWith("txtTXx"))
+                // Boxes whose name starts with "txtTX_" keep their text.
+                if (!txt.Name.StartsWith("txtTX_"))
                     txt.Text = "";
             }
         }

@@ -495,7 +495,7 @@ public class clsCom
     #region read ln
     /// <summary>
     /// VISA reads the line synchronously from the session. Other types take a line assembled by
-    /// SerRxLoop, waiting up to 2000 ms, and return "" if none arrives.
+    /// SerRxLoop, waiting up to timeOut ms, and return "" if none arrives.
     /// </summary>
     public async Task<string> ReadLn(int timeOut = 1500)
     {
@@ -503,7 +503,7 @@ public class clsCom
             return "";
         if (Connect.comType == eComTypes.VISA)
             return ReadLn_Visa();
-        string? str = await X_util.X_dqTimed(qSerRXcli, 2000);
+        string? str = await X_util.X_dqTimed(qSerRXcli, timeOut);
         if (str != null)
             return str;
         return "";
@@ -717,6 +717,7 @@ public class clsCom
         // Must be set before starting the loop, because SerRxLoop exits as soon as openState is
         // not Open. For VISA and WIFI the loop returns at once.
         openState = E_OpenState.Open;
+        SerRxLoopRunning = true;
         T_SerRxLoop = Task.Run(SerRxLoop);
         return await hw("", true);
     }
