@@ -70,7 +70,7 @@ public class clsCom
     }
     public const int TxPort = 60123;
     public const int RxPort = 60124;
-    public static ConcurrentDictionary<IPAddress, clsIPdata> dicWiFiRx { get; set; }
+    public static ConcurrentDictionary<IPAddress, clsIPdata> dicWiFiRx { get; set; } = new ConcurrentDictionary<IPAddress, clsIPdata>();
     /// <summary>
     /// Returns the first device with a matching serial, or null. Serial 0 can match devices
     /// registered without a serial.
@@ -84,7 +84,7 @@ public class clsCom
         }
         return null;
     }
-    public static Channel<Packet> WifiTx { get; set; }
+    public static Channel<Packet> WifiTx { get; set; } = Channel.CreateUnbounded<Packet>();
     public static Util.E_loopState WifiLoopState { get; set; }
     public static IPAddress ipLocal { get; set; }
     public static IPAddress ipMask { get; set; }
