@@ -95,10 +95,10 @@ namespace SelleLin {
         [KVsetting(E_kVtype.i, 1, 12, 0, 0, false, false, false, false)]               chCnt,
 
         /// <summary>
-        /// The third flag is set on RCflag through tareF and on signal through den. It is not set
-        /// on temp, vLedI or the g and angle entries.
+        /// The third flag is set on calTableAvail through tareF and on signal through den. It is
+        /// not set on RCflag (one value for the sensor), temp, vLedI or the g and angle entries.
         /// </summary>
-        [KVsetting(E_kVtype.b, int.MinValue, int.MaxValue, 0, 0, false, true, true, false)]       RCflag,
+        [KVsetting(E_kVtype.b, int.MinValue, int.MaxValue, 0, 0, false, true, false, false)]       RCflag,
         [KVsetting(E_kVtype.iA, int.MinValue, int.MaxValue, 0, 0, false, true, true, false)]      calTableAvail,
         [KVsetting(E_kVtype.i, 1, 24, 0, 0, false, false, true, false)] calTable,
         /// <summary>

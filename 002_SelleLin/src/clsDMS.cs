@@ -172,6 +172,15 @@ namespace SelleLin
             var sb = new StringBuilder();
 
             sb.Append("test, v1");
+            for (int r = 0; r < rows; r++)
+            {
+                sb.Append("\r\n");
+                for (int c = 0; c < 8; c++)
+                {
+                    if (c > 0) sb.Append(',');
+                    sb.Append(arr[r, c] ?? "");
+                }
+            }
             return sb.ToString();
         }
 
@@ -188,7 +197,7 @@ namespace SelleLin
             this.C.initKVprop();
             this.qT = new ConcurrentQueue<clsT>();
             this.qThistory = new ConcurrentQueue<clsT>();
-            this.qTlast = Channel.CreateUnbounded<clsT>();
+            this.qTlast = Channel.CreateBounded<clsT>(new BoundedChannelOptions(1) { FullMode = BoundedChannelFullMode.DropOldest });
             this.dCalTablesA = new Dictionary<int, clsCalTable>[new clsT().chA.Length];
             for (int i = 0; i < this.dCalTablesA.Length; i++)
             {
@@ -986,7 +995,7 @@ namespace SelleLin
 
         /// <summary>
         /// Loads calibration tables from the sensor. ch 0 loads channels 1 to chCnt, and a positive
-        /// ch loads only that channel. The tables of every channel are cleared first in both cases.
+        /// ch loads only that channel. The tables of the channels it loads are cleared first.
         /// </summary>
         public async Task<SyncRtn> GetCals(int ch = 0)
         {
@@ -1002,7 +1011,7 @@ namespace SelleLin
             this.DMSfunc = E_DMSfunc.getCal;
 
 
-            for (int i = 0; i < this.dCalTablesA.Length; i++)
+            for (int i = startCh - 1; i < endCh; i++)
             {
                 this.dCalTablesA[i].Clear();
             }
@@ -1870,6 +1879,8 @@ namespace SelleLin
                 Slot = cal.Slot;
                 Descr = cal.Descr;
                 Gain = cal.Gain;
+                RCgain = cal.RCgain;
+                Channel = cal.Channel;
                 Pnts = cal.Pnts.ToList();
                 Dt_Channel = cal.Dt_Channel;
                 Dt_Descr = cal.Dt_Descr;
@@ -2050,9 +2061,6 @@ namespace SelleLin
                         }
                     }
                 }
-                // This throws if the packet ends right after the parsed fields, so a packet must
-                // be at least one byte longer than the fields its Tformat selects.
-                _ = bA[idx];
                 return 0;
             }
 
