@@ -183,6 +183,41 @@ public sealed class Pty : IDisposable
 
     public string ReadText(int count, int timeoutMs = 2000) => new string(Read(count, timeoutMs).Select(b => (char)b).ToArray());
 
+    /// <summary>One command from the program, up to '\r' or '\n' (not included).</summary>
+    public string ReadLine(int timeoutMs = 3000)
+    {
+        var sb = new System.Text.StringBuilder();
+        var sw = Stopwatch.StartNew();
+        while (sw.ElapsedMilliseconds < timeoutMs)
+        {
+            if (Port!.BytesToRead == 0) { Thread.Sleep(1); continue; }
+            char c = (char)Port.ReadByte();
+            if (c == '\r' || c == '\n') return sb.ToString();
+            sb.Append(c);
+        }
+        throw new TimeoutException("no command from the program: " + sb);
+    }
+
+    /// <summary>Plays a line device in the background: each command (empty ones skipped) is kept
+    /// in Commands and answered with reply(command) when that is not null.</summary>
+    public void Respond(Func<string, string?> reply)
+    {
+        new Thread(() =>
+        {
+            while (Port!.IsOpen)
+            {
+                string cmd;
+                try { cmd = ReadLine(int.MaxValue); } catch (Exception) { return; }
+                if (cmd == "") continue;
+                Commands.Enqueue(cmd);
+                string? r = reply(cmd);
+                if (r != null) Write(r);
+            }
+        }) { IsBackground = true }.Start();
+    }
+
+    public readonly ConcurrentQueue<string> Commands = new();
+
     public void Write(string s) => Port!.Write(s);
 
     public void Write(byte[] b) => Port!.Write(b, 0, b.Length);

@@ -317,7 +317,7 @@ namespace SelleLin
                 if (MessageBox.Show("Error at auto-reset\nManual power reset required\nPress OK then toggle sensor power (off then back on)\nPower reset must be within 8 seconds of pressing OK", "Manual Reset", MessageBoxButtons.OKCancel) == DialogResult.Cancel)
                     return await Finish("", false);
                 txt1.AppendText("\r\nWaiting for manual power reset...");
-                if (Com.SendExpect("", BLprefix, 9000).Result.Item1 == false)
+                if ((await Com.SendExpect("", BLprefix, 9000)).Item1 == false)
                     return await Finish("Sensor not found\r\nCheck connection and power", false);
             }
             Task.Delay(100).Wait();

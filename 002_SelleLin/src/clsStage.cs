@@ -73,6 +73,7 @@ namespace SelleLin
         public async Task<bool> Init(clsComConnect comCon, E_stageType stage = E_stageType.none )
         {
             if (stage == E_stageType.none) stage = StageType;
+            StageType = stage;
             ComCon = comCon;
             // The old port is closed before Com is replaced so the same port can be reopened.
             await Com.Close();
