@@ -16,6 +16,8 @@ public static class UI
 {
     static readonly SynchronizationContext ctx;
     public static readonly ConcurrentQueue<string> Messages = new();
+    /// <summary>Exceptions thrown out of event handlers on the UI thread; Run fails with the first.</summary>
+    public static readonly ConcurrentQueue<Exception> Errors = new();
     /// <summary>File name typed into the next file dialog; null cancels it.</summary>
     public static string? FileAnswer;
 
@@ -29,6 +31,7 @@ public static class UI
             keep.CreateControl();
             c = new WindowsFormsSynchronizationContext();
             SynchronizationContext.SetSynchronizationContext(c);
+            Application.ThreadException += (_, e) => Errors.Enqueue(e.Exception);
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (_, _) => CloseDialogs();
             timer.Start();
@@ -81,7 +84,10 @@ public static class UI
             try { await body(); tcs.SetResult(true); }
             catch (Exception e) { tcs.SetException(e); }
         }, null);
-        if (!tcs.Task.Wait(timeoutMs))
+        bool done = tcs.Task.Wait(timeoutMs);
+        if (Errors.TryDequeue(out var error))
+            throw new Exception("UI handler failed", error);
+        if (!done)
             throw new TimeoutException("UI body did not finish");
         tcs.Task.GetAwaiter().GetResult();
     }

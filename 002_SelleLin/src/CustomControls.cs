@@ -71,7 +71,7 @@ namespace SelleLin {
 
             Rectangle rect = this.ClientRectangle;
 
-            var textColor = Color.Black;
+            var textColor = this.ForeColor;
             // Draw into the control's window so we can paint "over" its notch area too
 
             using var g = Graphics.FromHwnd(this.Handle);
@@ -125,6 +125,10 @@ namespace SelleLin {
     public class TrackBarExtended : TrackBar {
         public TextBox Txt;
 
+        public TrackBarExtended() {
+            ValueChanged += trkGain_ValueChanged;
+        }
+
         private void trkGain_ValueChanged(object sender, EventArgs e) {
             if (Txt != null) Txt.Text = Value.ToString();
         }
@@ -134,6 +138,10 @@ namespace SelleLin {
     //ProgressBarSimple
 
     public class BasicProgressBar : ProgressBar {
+        public BasicProgressBar() {
+            SetStyle(ControlStyles.UserPaint, true);
+        }
+
         protected override void OnPaint(PaintEventArgs e) {
             Rectangle rec = ClientRectangle;
             Graphics g = e.Graphics;

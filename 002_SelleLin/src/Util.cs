@@ -115,9 +115,8 @@ namespace SelleLin
             bool ret = int.TryParse(str, out val0);
             if (!ret)
             {
-                // Text that is not t/true/f/false or an integer gives false, not defVal. defVal is
-                // used only for null or empty input. Any nonzero integer means true.
-                val = false;
+                // Text that is not t/true/f/false or an integer keeps defVal, as for null or empty
+                // input. Any nonzero integer means true.
                 return false;
             }
             val = val0 != 0;
@@ -651,11 +650,11 @@ namespace SelleLin
             if (v1 == 0 && v2 == 0)
                 return true;
             double diff = Math.Abs(v1 - v2);
-            // The difference is measured against |v1|, or |v2| when v1 is 0. v1 100 and v2 101
+            // The difference is measured against |v2|, or |v1| when v2 is 0. v1 101 and v2 100
             // give 1%, which passes at the default.
-            double Den = Math.Abs(v1);
-            if (v1 == 0)
-                Den = Math.Abs(v2);
+            double Den = Math.Abs(v2);
+            if (v2 == 0)
+                Den = Math.Abs(v1);
             if (100 * diff / Den <= percent)
                 return true;
             return false;
@@ -932,7 +931,7 @@ namespace SelleLin
             // Only a public property with exactly this name is found.
             PropertyInfo? pi = obj.GetType().GetProperty(name);
             if (pi == null)
-                return ie("strToProperty(" + name + "):property not found", "");
+                return ie("", "strToProperty(" + name + "):property not found");
             return pi.GetValue(obj);
         }
         public static (string name, object value)[] allProperties(object obj)

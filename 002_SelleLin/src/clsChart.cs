@@ -456,14 +456,14 @@ namespace SelleLin
         }
 
         /// <summary>
-        /// With no selection the channel's configured slot is used. That path does not pass uom on,
-        /// so the configured unit applies.
+        /// With no selection the channel's configured slot is used, in the unit asked for (or the
+        /// configured unit when uom is null).
         /// </summary>
         public void DisplayCal(ComboBox cmb, clsDMS dms, int ch = 1, clsUOM.E_UOM? uom = null)
         {
             if (cmb.SelectedIndex < 0)
             {
-                DisplayCal(dms, ch, 0);
+                DisplayCal(dms, ch, 0, uom);
                 return;
             }
 
