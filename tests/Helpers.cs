@@ -27,6 +27,7 @@ public static class UI
         SynchronizationContext? c = null;
         var t = new Thread(() =>
         {
+            Application.EnableVisualStyles();   // as the programs start
             var keep = new Control();
             keep.CreateControl();
             c = new WindowsFormsSynchronizationContext();
