@@ -27,18 +27,6 @@ public class ChartTests : IDisposable
         UI.TakeMessages();
     }
 
-    static clsDMS Dms()
-    {
-        var dms = new clsDMS();
-        dms.C.listToConfig(Util.lineSplit("getConfig uom mm calTable 2 calTableMax 4"));
-        var cal = new clsCalTable { Slot = 2, Descr = "two", Gain = 7, RCgain = 99, Channel = 1 };
-        cal.AddPnt(0, E_UOM.mm, 0.1, 10);
-        cal.AddPnt(10, E_UOM.mm, 0.5, 200);
-        cal.AddPnt(20, E_UOM.mm, 0.9, 30);
-        dms.dCalTablesA[0][2] = cal;
-        return dms;
-    }
-
     [Fact]
     public void DisplayCal_BindsSignalAndSnr_InTheUnitAskedFor()
     {
@@ -46,7 +34,7 @@ public class ChartTests : IDisposable
         {
             var c = cht.X_getTagCht();
             Assert.Same(c, cht.X_getTagCht());
-            var dms = Dms();
+            var dms = Fixtures.Dms();
             var cmb = new ComboBox();
             c.DisplayCal(cmb, dms, 1, E_UOM.mI);              // nothing selected: configured slot, unit asked for
             Assert.Equal(new[] { "Signal", "SNR" }, cht.Series.Select(s => s.Name));
@@ -75,7 +63,7 @@ public class ChartTests : IDisposable
         UI.Run(() =>
         {
             var c = cht.X_getTagCht();
-            var dms = Dms();
+            var dms = Fixtures.Dms();
             var calNew = new clsCalNew();
             calNew.lstDist.AddRange(new[] { new DistUOM(1, E_UOM.mm), new DistUOM(2, E_UOM.mm) });
             calNew.lstConfirmErr.AddRange(new[] { new DistUOM(0.1, E_UOM.mm), new DistUOM(-0.2, E_UOM.mm) });

@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO.Ports;
 using System.Reflection;
+using SelleLin;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -138,6 +139,22 @@ public static class UI
             if (m != null) return m.Invoke(o, args);
         }
         throw new MissingMethodException(o.GetType().Name, name);
+    }
+}
+
+/// <summary>Settings and a three-point table in slot 2 of channel 1, as a sensor would load them.</summary>
+public static class Fixtures
+{
+    public static clsDMS Dms()
+    {
+        var dms = new clsDMS();
+        dms.C.listToConfig(Util.lineSplit("getConfig serial 1234 fwVer 2.1 avg 1 avgMax 2 sampleClkPer 0.001 uom mm calTable 2 calTableMax 3 gain 3 gain.2 4 HWstr \"a b\" calTableAvail \"1 2\" RCflag true"));
+        var cal = new clsDMS.clsCalTable { Slot = 2, Descr = "two", Gain = 7, Channel = 1 };
+        cal.AddPnt(0, clsUOM.E_UOM.mm, 0.1, 10);
+        cal.AddPnt(10, clsUOM.E_UOM.mm, 0.5, 200);
+        cal.AddPnt(20, clsUOM.E_UOM.mm, 0.9, 30);
+        dms.dCalTablesA[0][2] = cal;
+        return dms;
     }
 }
 

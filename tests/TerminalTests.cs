@@ -31,15 +31,21 @@ public class TerminalTests : IDisposable
     Button Btn(string name) => Ctl<Button>(name);
     clsCom Com => UI.Fld<clsCom>(frm, "com");
 
-    /// <summary>Starts the form as Program does, selects the test's port and presses Open/Close.</summary>
+    /// <summary>Starts the form as Program does and waits for its Load to list ports and rates.</summary>
+    async Task Start()
+    {
+        frm = new frmTerminal();
+        frm.Show();
+        Assert.True(await UI.Until(() => Ctl<ComboBox>("cmbCom").Items.Count > 0 && Ctl<ComboBox>("cmbBps").SelectedIndex >= 0));
+    }
+
+    /// <summary>Starts the form, selects the test's port and presses Open/Close.</summary>
     void Open()
     {
         UI.Run(async () =>
         {
-            frm = new frmTerminal();
-            frm.Show();
+            await Start();
             var cmbCom = Ctl<ComboBox>("cmbCom");
-            Assert.True(await UI.Until(() => cmbCom.Items.Count > 0 && Ctl<ComboBox>("cmbBps").SelectedIndex >= 0));
             cmbCom.SelectedItem = cmbCom.Items.Cast<clsComConnect>().First(c => c.ConnectString == pty.Dev);
             Btn("btnOpenClose").PerformClick();
             Assert.True(await UI.Until(() => Com.openState == clsCom.E_OpenState.Open));
@@ -56,11 +62,9 @@ public class TerminalTests : IDisposable
     {
         UI.Run(async () =>
         {
-            frm = new frmTerminal();
-            frm.Show();
+            await Start();
             var cmbCom = Ctl<ComboBox>("cmbCom");
             var cmbBps = Ctl<ComboBox>("cmbBps");
-            Assert.True(await UI.Until(() => cmbCom.Items.Count > 0 && cmbBps.SelectedIndex >= 0));
             Assert.Contains(cmbCom.Items.Cast<clsComConnect>(), c => c.ConnectString == pty.Dev);
             Assert.Equal(0, cmbCom.SelectedIndex);
             Assert.Equal(19200, cmbBps.SelectedItem);
@@ -187,9 +191,7 @@ public class TerminalTests : IDisposable
         string file = Path.Combine(Path.GetTempPath(), "tx_" + Guid.NewGuid() + ".txt");
         UI.Run(async () =>
         {
-            frm = new frmTerminal();
-            frm.Show();
-            await UI.Until(() => Ctl<ComboBox>("cmbBps").SelectedIndex >= 0);
+            await Start();
             Ctl<TextBox>("txtTX00").Text = "saved line";
             UI.FileAnswer = file;
             Click("btnSaveTX");
@@ -213,9 +215,7 @@ public class TerminalTests : IDisposable
     {
         UI.Run(async () =>
         {
-            frm = new frmTerminal();
-            frm.Show();
-            await UI.Until(() => Ctl<ComboBox>("cmbBps").SelectedIndex >= 0);
+            await Start();
             var txtTerm = Ctl<TextBox>("txtTerm");
             var txtTermBin = Ctl<TextBox>("txtTermBin");
             var parent = txtTerm.Parent;
@@ -284,9 +284,7 @@ public class TerminalTests : IDisposable
     {
         UI.Run(async () =>
         {
-            frm = new frmTerminal();
-            frm.Show();
-            await UI.Until(() => Ctl<ComboBox>("cmbBps").SelectedIndex >= 0);
+            await Start();
             UI.TakeMessages();
             Click("btnSendB0");
             Key(Ctl<TextBox>("txtTX_0"), Keys.Enter);

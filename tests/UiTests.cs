@@ -24,18 +24,6 @@ public class UiTests : IDisposable
         return c;
     }
 
-    static clsDMS Dms()
-    {
-        var dms = new clsDMS();
-        dms.C.listToConfig(Util.lineSplit("getConfig serial 1234 fwVer 2.1 avg 1 avgMax 2 sampleClkPer 0.001 uom mm calTable 2 calTableMax 3 gain 3 gain.2 4 HWstr \"a b\" calTableAvail \"1 2\" RCflag true"));
-        var cal = new clsCalTable { Slot = 2, Descr = "two", Gain = 7, Channel = 1 };
-        cal.AddPnt(0, E_UOM.mm, 0.1, 10);
-        cal.AddPnt(10, E_UOM.mm, 0.5, 200);
-        cal.AddPnt(20, E_UOM.mm, 0.9, 30);
-        dms.dCalTablesA[0][2] = cal;
-        return dms;
-    }
-
     [Fact]
     public void UiLink_InitFillsControls_UpdateShowsReadingsAndBlanksTheRest()
     {
@@ -59,7 +47,7 @@ public class UiTests : IDisposable
             var hw = Add(new TextBox { Name = "txt_K_HWstr" }, global);
             Add(new Label { Name = "lblPlain" }, panel);
 
-            var dms = Dms();
+            var dms = Fixtures.Dms();
             var link = new clsUIlink();
             Assert.Equal(14, link.init(panel, global, dms));
             Assert.Equal(3, avg.Items.Count);
@@ -105,7 +93,7 @@ public class UiTests : IDisposable
             Assert.Same(g, dgv.X_getTagDGV());
             Assert.True(dgv.ReadOnly);
             Assert.Equal(new[] { "Distance", "Signal", "SNR" }, dgv.Columns.Cast<DataGridViewColumn>().Select(c => c.Name));
-            var dms = Dms();
+            var dms = Fixtures.Dms();
             var cmb = new ComboBox();
             Assert.Same(g, g.dispCal(cmb, dms));              // nothing selected: configured slot
             Assert.Equal(3, g.CT.Pnts.Count);
@@ -244,7 +232,7 @@ public class UiTests : IDisposable
             cmb.X_enabled(true);
             Assert.Empty(form.Controls.OfType<TextBox>());
 
-            var dms = Dms();
+            var dms = Fixtures.Dms();
             var avg = new ComboBox();
             dms.C.cmbAvgLoad(avg);
             avg.SelectedIndex = 2;
