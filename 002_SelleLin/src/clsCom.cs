@@ -94,7 +94,7 @@ public class clsCom
     public static bool WiFiAutoConnect { get; set; }
     /// <summary>
     /// Only one loop may run at a time; a second call returns false while WifiLoopState is not
-    /// None. The loop runs until something else moves WifiLoopState off run, and vv then clears the
+    /// off. The loop runs until something else moves WifiLoopState off run, and vv then clears the
     /// device table, refreshes the UI and closes the socket.
     /// </summary>
     public static async Task<bool> UdpQ_TxRx_loop(Action uiUpdate)
