@@ -106,7 +106,7 @@ namespace SelleLin {
             // This hides the base property rather than overriding it, so clamping applies only
             // through a ProgressBarX1 reference. With Minimum 0 and Maximum 100, setting 150
             // stores 100 instead of throwing.
-            set => base.Value = Math.Max(base.Minimum, Math.Min(value, base.Maximum)); // keeps the value within range
+            set => base.Value = Util.Coerce(value, base.Minimum, base.Maximum); // keeps the value within range
         }
 
         protected override void OnHandleCreated(EventArgs e) {
