@@ -33,7 +33,8 @@ public class LinkTests : IDisposable
         UI.Run(async () =>
         {
             var com = Serial();
-            Assert.True(await com.Open());
+            Assert.True(await com.Open(250000));                  // a rate outside the standard table
+            Assert.Equal(250000, com.com.BaudRate);
             pty.Respond(c => c == "/idn" ? "junk idn DMS\r\n" : null);
             var (ok, reply) = await com.SendExpect("/idn\n", "DMS");
             Assert.True(ok);
@@ -132,6 +133,7 @@ public class LinkTests : IDisposable
             var com = new clsCom(ftdi[0]);
             Assert.True(await com.Open());
             Assert.Equal(250000, com.Connect.BPS);
+            Assert.Equal(250000, ((System.IO.Ports.SerialPort)UI.Fld(UI.Call(com, "get_ftdi")!, "port")).BaudRate);
             Assert.Equal(0, com.Write("hello"));
             Assert.Equal(0, com.WriteBA(new byte[] { 9, 8, 7, 6, 5 }, 1, 3));
             Assert.Equal("hello\b\a\u0006", await Task.Run(() => pty.ReadText(9, 300)));   // three bytes from offset 1, no more

@@ -24,6 +24,7 @@ public class TerminalTests : IDisposable
             frm.Close();
         });
         pty.Dispose();
+        Environment.SetEnvironmentVariable("FTD2XX_DEVICES", null);
         UI.TakeMessages();
     }
 
@@ -58,14 +59,16 @@ public class TerminalTests : IDisposable
     static void Key(Control c, Keys key) => UI.Call(c, "OnKeyDown", new KeyEventArgs(key));
 
     [Fact]
-    public void Start_ListsSerialPortsAndSelects19200()
+    public void Start_ListsSerialPortsAndFtdiAdaptersAndSelects19200()
     {
+        Environment.SetEnvironmentVariable("FTD2XX_DEVICES", "muDMS T=" + pty.Dev);
         UI.Run(async () =>
         {
             await Start();
             var cmbCom = Ctl<ComboBox>("cmbCom");
             var cmbBps = Ctl<ComboBox>("cmbBps");
             Assert.Contains(cmbCom.Items.Cast<clsComConnect>(), c => c.ConnectString == pty.Dev);
+            Assert.Contains(cmbCom.Items.Cast<clsComConnect>(), c => c.Name == "USB: muDMS T");
             Assert.Equal(0, cmbCom.SelectedIndex);
             Assert.Equal(19200, cmbBps.SelectedItem);
         });
