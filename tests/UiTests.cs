@@ -119,7 +119,9 @@ public class UiTests : IDisposable
             dgv.Rows[1].Cells[0].Selected = true;
             g.DeleteRow(dgv);
             Assert.True(g.UImodChanged);
-            Assert.Equal(2, dgv.Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow));
+            var left = new[] { 0, 20 / 0.0254 };                // the selected point (10 mm) is gone
+            Assert.Equal(left, dgv.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (double)r.Cells["Distance"].Value));
+            Assert.Equal(left, g.CT.Dt.Rows.Cast<System.Data.DataRow>().Select(r => (double)r["Distance"]));
             g.dispCal(new clsCalTable { Slot = 1, Descr = "two points" }, E_UOM.mm);
             Assert.Empty(g.CT.Pnts);
         });

@@ -84,7 +84,8 @@ public class clsDataGridView
         // Nothing selected means nothing to remove. Only the row of the first selected cell goes.
         if (dgv.SelectedCells == null || dgv.SelectedCells.Count == 0) { return; }
         DataGridViewRow row = dgv.SelectedCells[0].OwningRow;
-        dgv.Rows.Remove(row);
+        // Delete the bound row itself: Mono's Rows.Remove on a bound grid leaves the table as it was.
+        ((System.Data.DataRowView)row.DataBoundItem).Row.Delete();
         UImodChanged = true;
     }
 
