@@ -109,6 +109,13 @@ public class DeviceTests : IDisposable
         UI.Run(async () => Assert.False(await fw.FWupdate_v1(Cmb(), Hex, "dms", new TextBox())));
         device.Wait();
         Assert.Equal(new[] { "failed page confirm" }, UI.TakeMessages());
+        // a checksum error stops both updaters before the port opens, whatever pages are left over
+        UI.Run(async () =>
+        {
+            Assert.False(await fw.FWupdate_v1(Cmb(), ":0400000001020304F3", "dms", new TextBox()));
+            Assert.False(await fw.FWupdate_v2(Cmb(), ":0400000001020304F3", new TextBox()));
+        });
+        Assert.Equal(new[] { "Checksum error", "Checksum error" }, UI.TakeMessages());
     }
 
     [Fact]
@@ -215,12 +222,11 @@ public class DeviceTests : IDisposable
     [Fact]
     public void NeatStage_InitHomeMoveRead()
     {
-        pty.Respond(c => c switch
+        string pos = "-25000";                // the encoder, in the 0.01 mI steps that MA takes
+        pty.Respond(c =>
         {
-            "MED" or "MFD" or "MH+" => "*",
-            "RS" => "F",
-            "RE" => "E-25000\r*",        // the encoder in 0.1 um steps
-            _ => c.StartsWith("MA ") ? "*" : null,
+            if (c.StartsWith("MA ")) { pos = c.Substring(3); return "*"; }
+            return c switch { "MED" or "MFD" or "MH+" => "*", "RS" => "F", "RE" => $"E{pos}\r*", _ => null };
         });
         UI.Run(async () =>
         {
@@ -233,13 +239,14 @@ public class DeviceTests : IDisposable
             Assert.Equal(clsStage.E_stageType.NEAT, clsStage.cmbRead(type));
             Assert.True(await stage.Init(Cmb(), clsStage.cmbRead(type)));
             Assert.Equal(clsStage.E_stageType.NEAT, stage.StageType);
-            Assert.Equal(2.5, await stage.ReadMM(), 6);
+            Assert.Equal(250, await stage.ReadMils(), 6);
             Assert.True(await stage.Home(false));
             Assert.Equal(0, await stage.GotoMills(250));          // 0.01 mI steps, axis flipped
             Assert.Equal(0, await stage.GotoDist(1, E_UOM.mm));
+            Assert.Equal(1, await stage.ReadMM(), 3);             // read back as sent
             Assert.Equal(2, await stage.GotoMills(2500));
             Assert.Equal(new[] { "max range exceeded" }, UI.TakeMessages());
-            Assert.Equal(new[] { "MED", "MFD", "RE", "RE", "MH+", "RS", "RE", "MA -25000", "RS", "RE", "MA -3937", "RS", "RE" }, pty.Commands);
+            Assert.Equal(new[] { "MED", "MFD", "RE", "RE", "MH+", "RS", "RE", "MA -25000", "RS", "RE", "MA -3937", "RS", "RE", "RE" }, pty.Commands);
             await stage.Com.Close();
             form.Close();
         });
@@ -255,13 +262,13 @@ public class DeviceTests : IDisposable
             Assert.True(await stage.Init(Conn, clsStage.E_stageType.AIR));
             Assert.Equal(clsStage.E_stageType.AIR, stage.StageType);
             Assert.True(double.IsNaN(await stage.ReadMils()));
+            Assert.Equal(0, await stage.GotoMills(100));          // before any home: the position is unknown
+            Assert.Equal(100, await stage.ReadMils());
             Assert.True(await stage.HomeX());
             Assert.Equal(0, await stage.ReadMils());
-            Assert.Equal(0, await stage.GotoMills(100));
-            Assert.Equal(100, await stage.ReadMils());
             Assert.Equal(1, await stage.GotoMills(3500));
             Assert.True(await stage.Wait(1000));
-            Assert.Equal(new[] { "STOP", "PFBOFF 0", "MA 0 3 1", "MA -127000 3 1" }, pty.Commands);
+            Assert.Equal(new[] { "MA -127000 3 1", "STOP", "PFBOFF 0", "MA 0 3 1" }, pty.Commands);
             Assert.Equal(new[] { "max range exceeded" }, UI.TakeMessages());
             await stage.Com.Close();
         });

@@ -22,11 +22,11 @@ public class DmsTests : IDisposable
     };
 
     /// <summary>A running session on the stand-in: SyncLoop started as a program starts it.</summary>
-    async Task<(clsDMS dms, Task<int> loop)> Session()
+    async Task<(clsDMS dms, Task<int> loop)> Session(bool button = true)
     {
         pty = Pty.Dms(45, 7.5);
         var dms = NewDms(pty);
-        var loop = dms.SyncLoop(new Button { Text = "DMS" });
+        var loop = dms.SyncLoop(button ? new Button { Text = "DMS" } : null);
         Assert.True(await dms.WaitForRunState(15000), string.Join("|", UI.Messages));
         return (dms, loop);
     }
@@ -56,6 +56,7 @@ public class DmsTests : IDisposable
             Assert.Equal(21, dms.dCalTablesA[1][1].Pnts.Count);   // three packets, tpc 3
             Assert.True(await UI.Until(() => dms.qThistory.Count > 2));
             var t = dms.Tui;
+            Assert.InRange(t.Timestamp, DateTime.Now.AddSeconds(-5), DateTime.Now);   // binary readings are stamped
             Assert.Equal(21.5, t.temp, 3);
             Assert.Equal(1.45, t.chA[0].signal, 3);                // 0.725 of Dpeak 2
             Assert.Equal(7.5, t.chA[1].distnC.ToDbl(E_UOM.mm), 2);
@@ -102,7 +103,7 @@ public class DmsTests : IDisposable
     {
         UI.Run(async () =>
         {
-            var (dms, loop) = await Session();
+            var (dms, loop) = await Session(button: false);      // SyncLoop takes no state button
             Assert.True(dms.C.setKV(E_Key.avg, new U_kVal(5)));
             Assert.Equal(5, dms.C.getKVI(E_Key.avg));            // a pending write shadows the read value
             dms.tareResetFlag = 1;
@@ -227,8 +228,11 @@ public class DmsTests : IDisposable
         UI.Run(() =>
         {
             var C = new clsConfigDMS();
-            string cfg = "getConfig serial 77 fwVer 1.5 uom mI HWstr \"a b\" gain 3 gain.2 4 calTableAvail \"1 2 5\" RCflag true avg 1 avgMax 2 sampleClkPer 0.001";
-            Assert.Equal(0, C.listToConfig(Util.lineSplit(cfg)));
+            string cfg = "getConfig serial 77 fwVer 1.5 uom mI HWstr \"a b\" gain 3 gain.2 4 calTableAvail \"1 2 5\" RCflag 1 avg 1 avgMax 2 sampleClkPer 0.001";
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");   // a comma-decimal machine
+            try { Assert.Equal(0, C.listToConfig(Util.lineSplit(cfg))); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             Assert.Equal(77, C.getKVI(E_Key.serial));
             Assert.Equal(1.5, C.getKVD(E_Key.fwVer));
             Assert.Equal(E_UOM.mI, C.getKVuom());
@@ -243,8 +247,9 @@ public class DmsTests : IDisposable
             Assert.False(C.setKV(E_Key.serial, new U_kVal(1), 2)); // non-channel key with channel
             Assert.Equal(2, UI.TakeMessages().Count);
             Assert.False(C.setKV(E_Key.gain, new U_kVal(3), 1));   // equal to the read value
-            Assert.True(C.setKV(E_Key.gain, new U_kVal(6), 1));
-            Assert.False(C.setKV(E_Key.gain, new U_kVal(7), 1));   // the first queued value stays
+            Assert.True(C.setKV(E_Key.gain, new U_kVal(7), 1));
+            Assert.True(C.setKV(E_Key.gain, new U_kVal(6), 1));    // the newer value replaces the pending one
+            Assert.False(C.setKV(E_Key.gain, new U_kVal(6), 1));   // a repeat is not queued again
             Assert.Equal(6, C.getKVI(E_Key.gain, 1));
 
             var cmb = new ComboBox();

@@ -44,12 +44,14 @@ public class UiTests : IDisposable
             var avail = Add(new TextBox { Name = "txt_K_calTableAvail" }, panel);
             var rc = Add(new TextBox { Name = "txt_K_RCflag" }, panel);
             var power = Add(new TextBox { Name = "txt_K_opticPwr", Text = "old" }, panel);
+            var setTemp = Add(new NumericUpDown { Name = "nud_K_setTemp" }, panel);
             var hw = Add(new TextBox { Name = "txt_K_HWstr" }, global);
             Add(new Label { Name = "lblPlain" }, panel);
 
             var dms = Fixtures.Dms();
+            dms.C.listToConfig(Util.lineSplit("setTemp 30"));
             var link = new clsUIlink();
-            Assert.Equal(14, link.init(panel, global, dms));
+            Assert.Equal(15, link.init(panel, global, dms));
             Assert.Equal(3, avg.Items.Count);
             Assert.Equal(1, ((clsConfigDMS.clsCmbAvg)avg.SelectedItem).avg);
             Assert.Equal(E_UOM.mm, uom.SelectedItem);
@@ -78,6 +80,8 @@ public class UiTests : IDisposable
             Assert.Equal(6, dms.C.getKVI(E_Key.gain, 2));     // the spinner writes its value
             Assert.False(power.Enabled);
             Assert.Equal("", power.Text);
+            Assert.True(setTemp.Enabled);                     // a writable setting keeps its loaded value
+            Assert.Equal(30, setTemp.Value);
             Assert.False(serial.Enabled);                     // read-only settings are blanked too
             Assert.Equal(0, link.updateFontSize(panel));
         });
@@ -176,6 +180,8 @@ public class UiTests : IDisposable
             string Pages() => string.Join(",", tc.TabPages.Cast<TabPage>().Select(p => p.Text));
             Assert.False(tc.X_tabStatus("B", false));
             Assert.Equal("A,xC", Pages());
+            Assert.Equal(2, tc.X_findPageIndex("xC"));          // its snapshot index, while B is hidden
+            Assert.Equal("xC", tc.SelectedTab.Text);
             Assert.True(tc.X_tabStatus("tabB", true));
             Assert.Equal("A,B,xC", Pages());
             Assert.True(tc.X_tabOnlyEnable("xC"));
@@ -231,8 +237,11 @@ public class UiTests : IDisposable
             var cover = form.Controls.OfType<TextBox>().Single();
             Assert.True(cover.ReadOnly);
             Assert.Equal("x", cover.Text);
+            cmb.X_enabled(false);                             // twice: one cover, disposed once enabled
+            Assert.Single(form.Controls.OfType<TextBox>());
             cmb.X_enabled(true);
             Assert.Empty(form.Controls.OfType<TextBox>());
+            Assert.True(cover.IsDisposed);
 
             var dms = Fixtures.Dms();
             var avg = new ComboBox();

@@ -18,6 +18,7 @@ public class UtilTests : IDisposable
             Assert.Equal(3e6, Util.strToDbl(" 3M "));
             Assert.Equal(10, Util.strToDbl("50", 0, 0, 10));
             Assert.False(Util.strToDbl(out double d, "K", 7));
+            Assert.False(Util.strToDbl(out d, "   ", 7));
             Assert.Equal(7, d);
             Assert.Equal(1500, Util.strToInt("1.5K"));
             Assert.Equal(2, Util.strToInt("2.7"));

@@ -55,13 +55,16 @@ public class WifiTests : IDisposable
             for (int press = 0; press < 2; press++)
             {
                 Click("btnWiFi_Connect");
-                Assert.True(await UI.Until(() => UI.Messages.Count >= 2 && clsCom.WifiLoopState == Util.E_loopState.off));
+                Assert.True(await UI.Until(() => UI.Messages.Count >= 2 && btn.Text == "WiFi Connect"));
                 Assert.Equal(new[] { "network SSID and IP not found", "WiFi loop failed to start" }, UI.TakeMessages());
                 Assert.Equal(Util.E_loopState.off, clsCom.WifiLoopState);
                 Assert.Equal("WiFi Connect", btn.Text);
             }
             await Task.Delay(2300);   // a scan left running would report the PC RSSI every 2 s
             Assert.Equal("RSSI", Ctl<Label>("lblPCRssi").Text);
+            Assert.False(await clsCom.UdpQ_TxRx_loop(() => { }));   // the library's own failed start
+            Assert.Equal(Util.E_loopState.off, clsCom.WifiLoopState);
+            Assert.Equal(new[] { "network SSID and IP not found" }, UI.TakeMessages());
         });
     }
 

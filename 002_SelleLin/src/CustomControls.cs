@@ -151,13 +151,14 @@ namespace SelleLin {
             // Shrinks the fill area by 3 pixels on each side so the fill stays inside the drawn
             // bar.
             rec.Inflate(-3, -3);
-            if (this.Value > 0) {
-                // Value is positive here and cannot exceed Maximum, so Maximum is nonzero. Value
-                // 30 of Maximum 120 fills a quarter of the inset width.
-                float percent = (float)this.Value / this.Maximum;
+            if (this.Value > this.Minimum) {
+                // Value is above Minimum here and cannot exceed Maximum, so the range is nonzero.
+                // Value 30 of Minimum 0 and Maximum 120 fills a quarter of the inset width.
+                float percent = (float)(this.Value - this.Minimum) / (this.Maximum - this.Minimum);
                 int width = (int)(rec.Width * percent);
                 Rectangle rc = new(rec.X, rec.Y, width, rec.Height);
-                g.FillRectangle(new SolidBrush(this.ForeColor), rc);
+                using var brush = new SolidBrush(this.ForeColor);
+                g.FillRectangle(brush, rc);
             }
         }
     }

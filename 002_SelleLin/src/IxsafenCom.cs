@@ -247,13 +247,21 @@ namespace SelleLin
             g_coms.Clear();
 
             //Run pots find 
-            await Task.Run(() =>
+            try
             {
-                FindComs_RS();
-                if(FTDIflag)
-                    FindComs_FTDI();
-                FindComs_VISA();
-            });
+                await Task.Run(() =>
+                {
+                    FindComs_RS();
+                    if(FTDIflag)
+                        FindComs_FTDI();
+                    FindComs_VISA();
+                });
+            }
+            catch (Exception ex)
+            {
+                // A finder that throws still lets the boxes be restored and the flag cleared below.
+                MessageBox.Show("Com scan failed: " + ex.Message);
+            }
 
             //Load coms to combo
             for (int i = 0; i < g_cmbBox.Count(); i++)

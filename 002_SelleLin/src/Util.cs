@@ -16,7 +16,7 @@ namespace SelleLin
         public static bool strToDbl(out double val, string str, double defVal = double.NaN, double min = double.MinValue, double max = double.MaxValue)
         {
             val = defVal;
-            if (String.IsNullOrEmpty(str)) return false;
+            if (String.IsNullOrWhiteSpace(str)) return false;
 
             str = str.Trim().ToUpper();
             char last = str.Last();
@@ -371,9 +371,9 @@ namespace SelleLin
             int v;
             if (strLen == 0) return val.ToString();
 
-            if (Math.Abs(val) > 1000000) v = 7;
-            else if (Math.Abs(val) > 100000) v = 6;
-            else if (Math.Abs(val) > 10000) v = 5;
+            if (Math.Abs(val) >= 1000000) v = 7;
+            else if (Math.Abs(val) >= 100000) v = 6;
+            else if (Math.Abs(val) >= 10000) v = 5;
             else if (Math.Abs(val) >= 1000) v = 4;
             else if (Math.Abs(val) >= 100) v = 3;
             else if (Math.Abs(val) >= 10) v = 2;
@@ -728,7 +728,7 @@ namespace SelleLin
             {
                 // Consecutive delimiters give empty cells. Columns grow to the widest row, and
                 // shorter rows leave the extra cells empty.
-                var cells = row.Split(cellDelimiter);
+                var cells = row.TrimEnd('\r').Split(cellDelimiter);
                 while (dataTable.Columns.Count < cells.Count())
                     dataTable.Columns.Add();
 

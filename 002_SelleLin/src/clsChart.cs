@@ -658,6 +658,8 @@ namespace SelleLin
             }
 
             Cht.Series.Clear();
+            Cht.ChartAreas[0].AxisY.Title = series?.Name ?? "";
+            Cht.ChartAreas[0].AxisY2.Enabled = AxisEnabled.False;
             // AddSeries drops a series with no points, so an empty history leaves the chart blank.
             if (series != null)
                 AddSeries(series);

@@ -104,6 +104,9 @@ public class clsCom
         {
             if (msg != "")
                 MessageBox.Show(msg);
+            // A failed start leaves the state at off, so a later call can start the loop.
+            if (!rtn)
+                WifiLoopState = Util.E_loopState.off;
             dicWiFiRx.Clear();
             uiUpdate.Invoke();
             if (udp != null)
@@ -127,7 +130,14 @@ public class clsCom
         SSID = wifi.strSSID;
         BSSID = wifi.strBSSID;
         uiUpdate.Invoke();
-        udp = new UdpClient(RxPort);
+        try
+        {
+            udp = new UdpClient(RxPort);
+        }
+        catch (SocketException ex)
+        {
+            return await vv("UDP port " + RxPort + " not available: " + ex.Message);
+        }
         uiUpdate.Invoke();
         Stopwatch swPing = Stopwatch.StartNew();
         WifiLoopState = Util.E_loopState.run;

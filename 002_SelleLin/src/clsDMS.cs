@@ -1017,8 +1017,8 @@ namespace SelleLin
             }
 
             //make button separate is to allow cal load without disrupting UI
-            string btnStr = this.btnDMSstate.Text;
-            X_tagBtn.X_TextFast(this.btnDMSstate, "Loading Cals...");
+            string btnStr = this.btnDMSstate?.Text ?? "";
+            if (this.btnDMSstate != null) X_tagBtn.X_TextFast(this.btnDMSstate, "Loading Cals...");
 
             var lst = new List<int>();//calTable list
 
@@ -1042,7 +1042,7 @@ namespace SelleLin
                     ok = true;
                     foreach (var cali in lst)
                     {
-                        this.btnDMSstate.Text = $"Loading...ch {chx} cal:{cali}";
+                        if (this.btnDMSstate != null) this.btnDMSstate.Text = $"Loading...ch {chx} cal:{cali}";
 
                         if (await LoadCal(cali, chx) != 0)
                         {
@@ -1056,7 +1056,7 @@ namespace SelleLin
                     if (ok) break;
                     attempts--;
                 }
-                if (!ok) return HM($"Error: Cal table load ch {ch}", true);
+                if (!ok) return HM($"Error: Cal table load ch {chx}", true);
 
 
             }
@@ -1069,7 +1069,7 @@ namespace SelleLin
             SyncRtn HM(string msg = "",bool err = true)
             {
                 
-                X_tagBtn.X_TextFast(this.btnDMSstate, btnStr);
+                if (this.btnDMSstate != null) X_tagBtn.X_TextFast(this.btnDMSstate, btnStr);
                 if (!err) return new SyncRtn(false);
 
                 for (int i = 0; i < this.dCalTablesA.Length; i++)
@@ -1259,7 +1259,7 @@ namespace SelleLin
                             double dist = Util.strToDbl(lst[кк], double.NaN, double.MinValue, double.MaxValue);
                             pnt.Distance.Scalar = dist;
                             pnt.Distance.UOM = uom;
-                            if (!double.TryParse(lst[кк + 1], out pnt.signal))
+                            if (!double.TryParse(lst[кк + 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pnt.signal))
                             {
                                 return 9;
                             }
@@ -2019,6 +2019,7 @@ namespace SelleLin
                 int Tfmt = C.getKVI(E_Key.Tformat, 0, 255);
                 int chCnt = C.getKVI(E_Key.chCnt, 0, 1);
                 int idx = 0;
+                Timestamp = DateTime.Now;
                 temp = 0.0;
                 if ((Tfmt & 2) != 0)
                 {

@@ -147,7 +147,7 @@ namespace SelleLin
                 Result.Append(" data:");
                 for (int i = 0; i < count; i++)
                 {
-                    Result.Append(" " + intvals[i].ToString() );
+                    Result.Append(" " + data[i].ToString() );
                 }
 
                 return Result.ToString();
@@ -227,7 +227,8 @@ namespace SelleLin
             if (strFW.Trim() == "")  
                 return await Finish("firmware not found", false);
             
-            HexToImage(strFW.Trim());
+            if (HexToImage(strFW.Trim()) == 0)
+                return await Finish("", false);
             txt.Text = "page count:" + pagedatalist.Count.ToString();
 
             if (await Com.Open(cmb) == false) return await Finish("Com port open failed\r\nPort may already be open from terminal or another application", false);
@@ -301,7 +302,7 @@ namespace SelleLin
             }
 
             if (strFW == "" && clsLog.FileDialogRead(clsLog.E_FileFilter.hex, out strFW, "") == false) return await Finish("firmware not found", false);
-            HexToImage(strFW.Trim());                       
+            if (HexToImage(strFW.Trim()) == 0) return await Finish("", false);
             txt1.Text = "page count:" + pagedatalist.Count.ToString();
             if (await Com.Open(cmb) == false) return await Finish("Com port open failed\r\nPort may already be open from terminal or another application", false);
             Com.WriteLn("/reboot"); //this forces a reboot, so ok if comm port open for a long time

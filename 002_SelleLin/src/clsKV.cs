@@ -147,12 +147,13 @@ public class clsConfigDMS
         if (!prop.Ch && ch != 0) { MessageBox.Show("setKV: channel specified for non-channel key:" + k.ToString()); return false; }
         if (prop.Ch && ch == 0) { MessageBox.Show("setKV: channel not specified for channel key:" + k.ToString()); return false; }
         // The key must already be in ccdKV from a read, or this indexer throws
-        // KeyNotFoundException. An equal value is not queued.
-        if (ccdKV[(k, ch)].Equals(v))
+        // KeyNotFoundException. A value equal to the read one is not queued unless it replaces a
+        // pending value.
+        if (ccdKV[(k, ch)].Equals(v) && !ccdKVwr.ContainsKey((k, ch)))
             return false;
-        // A key that is already pending keeps its first queued value. The new value is not queued
-        // and false is returned.
-        if (ccdKVwr.ContainsKey((k, ch)))
+        // A key that is already pending takes the newer value. Only a repeat of the pending
+        // value is not queued, and false is returned.
+        if (ccdKVwr.TryGetValue((k, ch), out U_kVal vWr) && vWr.Equals(v))
             return false;
         ccdKVwr[(k, ch)] = v;
         return true;
@@ -443,7 +444,7 @@ public class clsConfigDMS
                         else MessageBox.Show("listToConfig error parsing int for key:" + strKey);
                         break;
                     case E_kVtype.dbl:
-                        if (double.TryParse(message, out double dVal))
+                        if (double.TryParse(message, NumberStyles.Float, CultureInfo.InvariantCulture, out double dVal))
                         {
                             val = new U_kVal(dVal);
                         }
@@ -462,7 +463,10 @@ public class clsConfigDMS
                         val = new U_kVal(clsUOM.UOMstrEnum(message, E_UOM.mm));
                         break;
                     case E_kVtype.b:
-                        if (bool.TryParse(message, out bool bVal))
+                        // The sensor may report a flag as 1/0, the form KVwrToStr writes.
+                        if (message == "1" || message == "0")
+                            val = new U_kVal(message == "1");
+                        else if (bool.TryParse(message, out bool bVal))
                         {
                             val = new U_kVal(bVal);
                         }

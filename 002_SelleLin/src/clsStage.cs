@@ -280,8 +280,10 @@ namespace SelleLin
             if (noContact) distUOM = clsUOM.MinNoContact(distUOM);
             double MaxWav = distUOM.ToDbl(clsUOM.E_UOM.mI);
 
-            // CurWav is the distance to travel in mI, used only to size the move timeouts.
+            // CurWav is the distance to travel in mI, used only to size the move timeouts. An
+            // unknown position (NaN, AIR never homed or moved) is taken as 3000 mI, as HomeX does.
             double CurWav = Math.Abs(await ReadMils() - MaxWav);
+            if (double.IsNaN(CurWav)) CurWav = 3000;
 
             switch (StageType)
             {
@@ -382,9 +384,10 @@ namespace SelleLin
                     TempS = TempS.Substring(0, TempS.Length - 2).Trim();
                     TempS = TempS.Substring(TempS.IndexOf("E") + 1);
                     X_util.X_toInt(TempS, "", 0, int.MinValue, int.MaxValue);
-                    // For example, "-123456" gives 12.3456 mm. The sign is flipped as in GotoDist.
-                    double Val = (Convert.ToDouble(TempS) / -10000);
-                    return new clsUOM.DistUOM(Val, clsUOM.E_UOM.mm);
+                    // The encoder counts 0.01 mI, as GotoDist sends, so "-123456" gives 1234.56 mI.
+                    // The sign is flipped as in GotoDist.
+                    double Val = (Convert.ToDouble(TempS) / -100);
+                    return new clsUOM.DistUOM(Val, clsUOM.E_UOM.mI);
 
                 //---------------------------------------------------------------------------
                 case E_stageType.none:

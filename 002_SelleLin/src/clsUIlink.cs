@@ -146,7 +146,8 @@ namespace SelleLin
                 else
                 {
                     // Read-only settings and settings missing from ccdKV for this (key, ch) are
-                    // never marked. The second loop then blanks and disables them.
+                    // never marked. The second loop then blanks and disables them. Other writable
+                    // settings keep the value init loaded.
                     if (!cnt.RO)
                     {
                         if (dms.C.ccdKV.ContainsKey((cnt.key, cnt.ch)))
@@ -187,7 +188,7 @@ namespace SelleLin
                                     }
                                     break;
 
-                                default: break;
+                                default: cnt.set = true; break;
                             }//SW
                         }
 

@@ -58,7 +58,8 @@ public static class X_tagTab
         }
         if (chgTabs)
         {
-            tc.SelectedIndex = i;
+            // i indexes the snapshot, which differs from the visible pages once some are hidden.
+            tc.SelectedTab = tag.TabA[i];
         }
         return i;
     }
@@ -296,7 +297,8 @@ public static class X_tagBtn
             b.FlatStyle = FlatStyle.Flat;
         }
         tag.Clicked = true;
-        if (tag.Flash)
+        // A click during a running flash leaves it alone, so its green is not saved as the colour.
+        if (tag.Flash && b.BackColor != Util.Colors.Green)
         {
             Color bC = b.BackColor;
             b.BackColor = Util.Colors.Green;
@@ -305,12 +307,12 @@ public static class X_tagBtn
         }
     }
     /// <summary>
-    /// Skips the set when the text is unchanged. From another thread it waits on the UI thread
-    /// through Invoke.
+    /// On the UI thread it skips the set when the text is unchanged. From another thread it waits
+    /// on the UI thread through Invoke.
     /// </summary>
     public static void X_TextFast(this Control ctrl, string text)
     {
-        if (ctrl.Text == text) { return; }
+        if (!ctrl.InvokeRequired && ctrl.Text == text) { return; }
         if (ctrl.InvokeRequired)
         {
             ctrl.Invoke(() =>
@@ -331,7 +333,7 @@ public static class X_tagBtn
         string S = "";
         if (charging) { S = "+"; }
         S += batChg.ToString();
-        if (ctrl.Text == S) { return; }
+        if (!ctrl.InvokeRequired && ctrl.Text == S) { return; }
         if (ctrl.InvokeRequired)
         {
             ctrl.Invoke(() =>
@@ -465,6 +467,8 @@ public static class X_tagCmb
         TagCmb cmb = X_getTagCmb(c);
         if (enabled == false)
         {
+            // A second disable replaces the cover; disposing takes the old one off the form.
+            cmb.TxtCover.Dispose();
             cmb.TxtCover = new TextBox
             {
                 Multiline = true,
@@ -483,6 +487,7 @@ public static class X_tagCmb
         else
         {
             c.Parent?.Controls.Remove(cmb.TxtCover);
+            cmb.TxtCover.Dispose();
         }
     }
     /// <summary>
