@@ -463,10 +463,8 @@ public class clsConfigDMS
                         val = new U_kVal(clsUOM.UOMstrEnum(message, E_UOM.mm));
                         break;
                     case E_kVtype.b:
-                        // The sensor may report a flag as 1/0, the form KVwrToStr writes.
-                        if (message == "1" || message == "0")
-                            val = new U_kVal(message == "1");
-                        else if (bool.TryParse(message, out bool bVal))
+                        // strToBool also takes 1/0, the form KVwrToStr writes.
+                        if (Util.strToBool(out bool bVal, message))
                         {
                             val = new U_kVal(bVal);
                         }
