@@ -273,7 +273,7 @@ namespace ComTerminal
 
             if (!await com.Open())
             {
-                return await z("com open failed");
+                return await Finish("com open failed");
             }
 
             
@@ -378,11 +378,11 @@ namespace ComTerminal
 
 
 
-            return await z("");
+            return await Finish("");
 
             // Single exit path. It closes the port, resets the button, flushes pending text and
             // shows the totals.
-            async Task<int> z(string msg = "", int rcode = 0)
+            async Task<int> Finish(string msg = "", int rcode = 0)
             {
                 if (msg != "")
                     MessageBox.Show(msg);
@@ -542,12 +542,12 @@ namespace ComTerminal
 
         /// <summary>
         /// Starts the UDP loop with WiFiDataUpdate as its callback and waits up to 10 × 9 ms for it
-        /// to report Started. After that it polls every 100 ms and refreshes the PC RSSI every 2 s.
-        /// On cancel, r() sets the loop state to Stopped, which also ends WiFiUDPscan.
+        /// to report run. After that it polls every 100 ms and refreshes the PC RSSI every 2 s.
+        /// On cancel, Finish() sets the loop state to off, which also ends WiFiUDPscan.
         /// </summary>
         private async Task<int> WiFiSensorScan(Button btn, Label lblPCrssi)
         {
-            int r(string msg="", int rtn = -1)
+            int Finish(string msg="", int rtn = -1)
             {
                 if(msg!= "")
                     MessageBox.Show(msg);
@@ -571,13 +571,13 @@ namespace ComTerminal
 
             for (int i = 0; i < 10; i++)
             {
-                if (clsCom.WifiLoopState == Util.E_loopState.run)      //UdpQ_Rx_Loop
+                if (clsCom.WifiLoopState == Util.E_loopState.run)      //UdpQ_TxRx_loop
                     break;
                 await Task.Delay(9);
             }
 
             if (clsCom.WifiLoopState != Util.E_loopState.run)
-                return r("WiFi loop failed to start");
+                return Finish("WiFi loop failed to start");
 
             Stopwatch sw = Stopwatch.StartNew();
 
@@ -598,7 +598,7 @@ namespace ComTerminal
                 }
             }
 
-            return r();
+            return Finish();
         }
 
         void WiFiDataUpdate()
@@ -636,7 +636,7 @@ namespace ComTerminal
         }
 
         /// <summary>
-        /// Runs while the loop state is Started. Every 100 ms it drains each device's channel to
+        /// Runs while the loop state is run. Every 100 ms it drains each device's channel to
         /// empty and prints each packet with its sender IP.
         /// </summary>
         async Task<int> WiFiUDPscan()

@@ -170,8 +170,7 @@ namespace SelleLin
                 return null;
             }
             // Gives null when nothing matches.
-            var cntrL = cntrls.FirstOrDefault();
-            return cntrL;
+            return cntrls.FirstOrDefault();
         }
 
         //search type control for reset default
@@ -420,11 +419,11 @@ namespace SelleLin
             // start as out of bounds.
             if (end == -1) end = sourceA.Length - 1;
             if (start < 0 || start > sourceA.Length - 1)
-                return id<T>("start index out of bounds");
+                return EmptyWithMsg<T>("start index out of bounds");
             if (end < 0 || end > sourceA.Length - 1)
-                return id<T>("end index out of bounds");
+                return EmptyWithMsg<T>("end index out of bounds");
             if (start > end)
-                return id<T>("start > end index");
+                return EmptyWithMsg<T>("start > end index");
             return sourceA.Skip(start).Take(end - start + 1).ToArray();
         }
 
@@ -759,8 +758,7 @@ namespace SelleLin
                 return 0;
             }
             // This reads a 4-byte single in machine byte order and widens it to double.
-            double val = BitConverter.ToSingle(bA, startIndex);
-            return val;
+            return BitConverter.ToSingle(bA, startIndex);
         }
         public static int binToInt(byte[] bA, int startIndex = 0, int byteLen = 2)
         {
@@ -927,11 +925,11 @@ namespace SelleLin
 
         public static object? strToProperty(object obj, string name)
         {
-            if (obj == null) return ie(null, "strToProperty(" + name + "):object null");
+            if (obj == null) return ValueWithMsg(null, "strToProperty(" + name + "):object null");
             // Only a public property with exactly this name is found.
             PropertyInfo? pi = obj.GetType().GetProperty(name);
             if (pi == null)
-                return ie("", "strToProperty(" + name + "):property not found");
+                return ValueWithMsg("", "strToProperty(" + name + "):property not found");
             return pi.GetValue(obj);
         }
         public static (string name, object value)[] allProperties(object obj)
@@ -952,13 +950,13 @@ namespace SelleLin
             return vals.ToArray();
         }
 
-        internal static T[] id<T>(string msg)
+        internal static T[] EmptyWithMsg<T>(string msg)
         {
             // An empty message suppresses the dialog, and the result is always an empty array.
             if (msg != "") MessageBox.Show(msg);
             return Array.Empty<T>();
         }
-        internal static object? ie(object? o, string str = "")
+        internal static object? ValueWithMsg(object? o, string str = "")
         {
             // Shows str whenever it is not null, even when it is empty, then returns o unchanged.
             if (str != null) MessageBox.Show(str);

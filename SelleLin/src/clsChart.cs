@@ -768,11 +768,10 @@ namespace SelleLin
             {
                 // Check if any series has not been bound
                 bool needsBinding = false;
-                foreach (var srs in Cht.Series)
+                foreach (var s in Cht.Series)
                 {
-                    if (srs != null)
+                    if (s != null)
                     {
-                        var s = srs;  // ensure non-null
                         if (s.Points.Count == 0)
                         {
                             needsBinding = true;
@@ -794,11 +793,10 @@ namespace SelleLin
             bool hasX = false, hasY1 = false, hasY2 = false;
 
             // Iterate through each series
-            foreach (var srs in Cht.Series)
+            foreach (var s in Cht.Series)
             {
-                if (srs != null)
+                if (s != null)
                 {
-                    var s = srs;  // ensure non-null
                     if (s.Points.Count == 0)
                         continue;
 

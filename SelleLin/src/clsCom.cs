@@ -94,13 +94,13 @@ public class clsCom
     public static bool WiFiAutoConnect { get; set; }
     /// <summary>
     /// Only one loop may run at a time; a second call returns false while WifiLoopState is not
-    /// off. The loop runs until something else moves WifiLoopState off run, and vv then clears the
+    /// off. The loop runs until something else moves WifiLoopState off run, and Finish then clears the
     /// device table, refreshes the UI and closes the socket.
     /// </summary>
     public static async Task<bool> UdpQ_TxRx_loop(Action uiUpdate)
     {
         UdpClient udp = null;
-        async Task<bool> vv(string msg = "", bool rtn = false)
+        async Task<bool> Finish(string msg = "", bool rtn = false)
         {
             if (msg != "")
                 MessageBox.Show(msg);
@@ -123,7 +123,7 @@ public class clsCom
         clsWifi wifi = clsWifi.Load();
         udp = null;
         if (wifi.strSSID == "" || wifi.ipAddr == IPAddress.None)
-            return await vv("network SSID and IP not found");
+            return await Finish("network SSID and IP not found");
         ipLocal = wifi.ipAddr;
         ipMask = wifi.ipMask;
         ipBroadcast = wifi.ipBC;
@@ -136,7 +136,7 @@ public class clsCom
         }
         catch (SocketException ex)
         {
-            return await vv("UDP port " + RxPort + " not available: " + ex.Message);
+            return await Finish("UDP port " + RxPort + " not available: " + ex.Message);
         }
         uiUpdate.Invoke();
         Stopwatch swPing = Stopwatch.StartNew();
@@ -225,7 +225,7 @@ public class clsCom
             }
 
         }
-        return await vv("", true);
+        return await Finish("", true);
     }
     public byte[] bAtest;
     public void ClearRxDirect()
@@ -246,7 +246,7 @@ public class clsCom
         if( bToRd == 0 )
             return "";
         StringBuilder sb = new StringBuilder();
-        string hq(string msg = "")
+        string Finish(string msg = "")
         {
             if (msg != "")
                 MessageBox.Show(msg);
@@ -254,7 +254,7 @@ public class clsCom
         }
         Stopwatch sw = Stopwatch.StartNew();
         if (openState != E_OpenState.Open)
-            return hq("com closed (ReadDirect)");
+            return Finish("com closed (ReadDirect)");
         switch (Connect.comType)
         {
             case eComTypes.RS232:
@@ -278,19 +278,18 @@ public class clsCom
                 }
                 break;
             case eComTypes.VISA:
-                return hq("ReadDirect not supported for VISA");
+                return Finish("ReadDirect not supported for VISA");
             case eComTypes.WIFI:
-                return hq("ReadDirect not supported for WIFI");
+                return Finish("ReadDirect not supported for WIFI");
         }
-        return hq();
+        return Finish();
         #endregion
     }
     public byte[] ReadBA_Visa()
     {
         try
         {
-            byte[] b = mbSession.ReadByteArray();
-            return b;
+            return mbSession.ReadByteArray();
         }
         catch (System.Exception ex)
         {
@@ -315,14 +314,14 @@ public class clsCom
     public async Task<byte[]> ReadDirectBA(int bToRd, int timeout_ms = 1500)
     {
         #region current code
-        byte[] hr(string str = "")
+        byte[] Finish(string str = "")
         {
             if (str != "")
                 MessageBox.Show(str);
             return [];
         }
         if ( Connect.comType != eComTypes.RS232 && Connect.comType != eComTypes.FTDI)
-            return hr("ReadBA not supported on this com type");
+            return Finish("ReadBA not supported on this com type");
 
         List<byte> bL = new List<byte>();
         if (bToRd == 0)
@@ -365,14 +364,14 @@ public class clsCom
     public int Write(string data)
     {
         #region current
-        int hq(string msg = "", int rtn = 0)
+        int Finish(string msg = "", int rtn = 0)
         {
             if (msg != "")
                 MessageBox.Show(msg);
             return rtn;
         }
         if (openState != E_OpenState.Open)
-            return hq("Write called for closed port", 1);
+            return Finish("Write called for closed port", 1);
         uint written = 0;
         switch (Connect.comType)
         {
@@ -383,16 +382,16 @@ public class clsCom
                 }
                 catch (System.Exception e)
                 {
-                    return hq("RS232 write exception:" + e.Message, 2);
+                    return Finish("RS232 write exception:" + e.Message, 2);
                 }
                 break;
             case eComTypes.FTDI:
                 written = 0;
                 ftstatus = ftdi.Write(data, data.Length, ref written);
                 if( ftstatus != FTDI.FT_STATUS.FT_OK )
-                    return hq("FTDI write ftstatus error",3);
+                    return Finish("FTDI write ftstatus error",3);
                 if (written < data.Length)
-                    return hq("FTDI partial write",4);
+                    return Finish("FTDI partial write",4);
                 break;
             case eComTypes.VISA:
                 try
@@ -401,14 +400,14 @@ public class clsCom
                 }
                 catch (System.Exception e)
                 {
-                    return hq("VISA write exception:" + e.Message, 5);
+                    return Finish("VISA write exception:" + e.Message, 5);
                 }
                 break;
             case eComTypes.WIFI:
                 // Nothing is sent for WIFI, yet 0 is returned.
                 break;
         }
-        return hq();
+        return Finish();
         #endregion
     }
     #endregion
@@ -464,14 +463,14 @@ public class clsCom
     /// </summary>
     public async Task<(bool ok, string reply)> SendExpect(string send, string expect, int timeOut = 1500)
     {
-        (bool,string) hv(string msg = "")
+        (bool,string) Finish(string msg = "")
         {
             if (msg != "")
                 MessageBox.Show(msg);
             return (false, "");
         }
         if (openState != E_OpenState.Open)
-            return hv("Expect called on closed port");
+            return Finish("Expect called on closed port");
         StringBuilder sb = new StringBuilder();
         if (send != "")
         {
@@ -479,7 +478,7 @@ public class clsCom
             ClearRxDirect();
             int iStat = Write(send);
             if (iStat != 0)
-                return hv("Write failed with code:" + iStat.ToString());
+                return Finish("Write failed with code:" + iStat.ToString());
         }
         Stopwatch sw = Stopwatch.StartNew();
         while (sw.ElapsedMilliseconds < timeOut)
@@ -497,7 +496,7 @@ public class clsCom
                 await Task.Delay(1);
         }
 
-        return hv();
+        return Finish();
     }
 
     #endregion
@@ -626,7 +625,7 @@ public class clsCom
         bool OK = true;
         RXclear();
         // On failure the port is closed again so openState ends up Closed, not Opening.
-        async Task<bool> hw(string msg, bool rtn = false)
+        async Task<bool> Finish(string msg, bool rtn = false)
         {
             if( !rtn )
                 await Close();
@@ -638,7 +637,7 @@ public class clsCom
         {
             case eComTypes.RS232:
                 if (Connect.ConnectString == "")
-                    return await hw("Open Failed: invalid RS232 port string");
+                    return await Finish("Open Failed: invalid RS232 port string");
                 // Any rate below 300, including an unset 0, falls back to 19200.
                 if (Connect.BPS < 300)
                     Connect.BPS = 19200;
@@ -654,7 +653,7 @@ public class clsCom
                 }
                 catch (System.Exception e)
                 {
-                    return await hw("Open Failed:" + e.ToString());
+                    return await Finish("Open Failed:" + e.ToString());
                 }
                 break;
             case eComTypes.FTDI:
@@ -681,7 +680,7 @@ public class clsCom
                         ftdi.Close();
                     ftstatus = ftdi.OpenByDescription(Connect.ConnectString);
                     if (ftstatus != FTDI.FT_STATUS.FT_OK)
-                        return await hw("Open Failed:FTDI status");
+                        return await Finish("Open Failed:FTDI status");
                     ftdi.SetBaudRate((uint)Connect.BPS);
                     ftdi.SetTimeouts(2000, 2000);
                     // 8 data bits, one stop bit, no parity, and no flow control on the next line.
@@ -694,7 +693,7 @@ public class clsCom
                 }
                 catch (System.Exception e)
                 {
-                    return await hw("Open Failed:" + e.ToString());
+                    return await Finish("Open Failed:" + e.ToString());
                 }
                 break;
             case eComTypes.VISA:
@@ -706,16 +705,16 @@ public class clsCom
                 }
                 catch (System.Exception e)
                 {
-                    return await hw("Open Failed:" + e.ToString());
+                    return await Finish("Open Failed:" + e.ToString());
                 }
                 break;
             // No port is opened for WIFI. It only needs a device address and the shared UDP loop
             // to be running.
             case eComTypes.WIFI:
                 if( Connect.IPdata == null )
-                    return await hw("open failed: IP not assigned");
+                    return await Finish("open failed: IP not assigned");
                 if( WifiLoopState != Util.E_loopState.run)
-                    return await hw("open failed: WiFi loop not running");
+                    return await Finish("open failed: WiFi loop not running");
                 break;
             default:
                 OK = false;
@@ -723,13 +722,13 @@ public class clsCom
         }
 
         if (!OK)
-            return await hw("Open Failed");
+            return await Finish("Open Failed");
         // Must be set before starting the loop, because SerRxLoop exits as soon as openState is
         // not Open. For VISA and WIFI the loop returns at once.
         openState = E_OpenState.Open;
         SerRxLoopRunning = true;
         T_SerRxLoop = Task.Run(SerRxLoop);
-        return await hw("", true);
+        return await Finish("", true);
     }
     #endregion
 
@@ -801,7 +800,7 @@ public class clsCom
     private async Task<int> SerRxLoop()
     {
         #region current
-        int hs(string msg = "")
+        int Finish(string msg = "")
         {
             if (msg != "")
                 MessageBox.Show(msg);
@@ -925,7 +924,7 @@ public class clsCom
         {
             case eComTypes.RS232:
                 if (com == null)
-                    return hs("com is null");
+                    return Finish("com is null");
                 while (openState==E_OpenState.Open)
                 {
                     bytesAvail = (uint)com.BytesToRead;
@@ -937,8 +936,7 @@ public class clsCom
                             bytesAvail = (uint)bA.Length;
                         // ReadAsync may return fewer bytes than requested, so procRx uses the
                         // returned count.
-                        int br1 = await com.BaseStream.ReadAsync(bA, 0, (int)bytesAvail);
-                        bytesRead = (uint)br1;
+                        bytesRead = (uint)await com.BaseStream.ReadAsync(bA, 0, (int)bytesAvail);
                         procRx();
                     }
                     else
@@ -961,7 +959,7 @@ public class clsCom
                 }
                 break;
         }
-        return hs();
+        return Finish();
         #endregion
     }
 }

@@ -1056,17 +1056,17 @@ namespace SelleLin
                     if (ok) break;
                     attempts--;
                 }
-                if (!ok) return HM($"Error: Cal table load ch {chx}", true);
+                if (!ok) return Finish($"Error: Cal table load ch {chx}", true);
 
 
             }
             this.calsInitialized = true;
             this.calsReloaded_ = true;
-            return HM("",false);
+            return Finish("",false);
 
             // Restores the button text. On error, all tables are dropped and calsInitialized is
             // cleared.
-            SyncRtn HM(string msg = "",bool err = true)
+            SyncRtn Finish(string msg = "",bool err = true)
             {
                 
                 if (this.btnDMSstate != null) X_tagBtn.X_TextFast(this.btnDMSstate, btnStr);
@@ -1101,7 +1101,7 @@ namespace SelleLin
                 {
                     List<int> rxed = new List<int>();
                     rxed.Add(1);
-                    for (int iii = 2; iii <= tpcCnt; iii++)
+                    for (int packetNum = 2; packetNum <= tpcCnt; packetNum++)
                     {
                         //remaining packets follow without a new request
                         var line = await TxRxCLI("getCal", true);
@@ -1122,9 +1122,9 @@ namespace SelleLin
                 }
 
                 var lineRX = new List<string>();
-                foreach (var eee in cLines)
+                foreach (var cLine in cLines)
                 {
-                    lineRX.AddRange(eee.lstCLI);
+                    lineRX.AddRange(cLine.lstCLI);
                 }
 
                 var rtnCode = LstToCalTble(lineRX, out var calT, this.C.getKVuom(E_Key.uom, clsUOM.E_UOM.mm));
@@ -1813,8 +1813,8 @@ namespace SelleLin
         /// </summary>
         private async Task<bool> StreamStart()
         {
-            var swt = await this.Stop();
-            if (swt.ComErr || swt.Err)
+            var stopRtn = await this.Stop();
+            if (stopRtn.ComErr || stopRtn.Err)
             {
                 return false;
             }
