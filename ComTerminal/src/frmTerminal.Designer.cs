@@ -8,7 +8,7 @@ namespace ComTerminal
         private System.ComponentModel.IContainer components = null;
 
         private System.Windows.Forms.TextBox txtTerm;
-        private System.Windows.Forms.Button txtComScan;
+        private System.Windows.Forms.Button btnComScan;
         private System.Windows.Forms.Button btnOpenClose;
         private System.Windows.Forms.Button btnClear;
 
@@ -145,7 +145,7 @@ namespace ComTerminal
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmTerminal));
             this.txtTerm = new System.Windows.Forms.TextBox();
-            this.txtComScan = new System.Windows.Forms.Button();
+            this.btnComScan = new System.Windows.Forms.Button();
             this.btnOpenClose = new System.Windows.Forms.Button();
             this.btnClear = new System.Windows.Forms.Button();
             this.txtTX_0 = new System.Windows.Forms.TextBox();
@@ -274,16 +274,16 @@ namespace ComTerminal
             this.txtTerm.TabIndex = 0;
             this.txtTerm.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.txtTerm_KeyPress);
             // 
-            // txtComScan
+            // btnComScan
             // 
-            this.txtComScan.Location = new System.Drawing.Point(10, 40);
-            this.txtComScan.Margin = new System.Windows.Forms.Padding(5, 5, 5, 5);
-            this.txtComScan.Name = "txtComScan";
-            this.txtComScan.Size = new System.Drawing.Size(153, 46);
-            this.txtComScan.TabIndex = 1;
-            this.txtComScan.Text = "Com Scan";
-            this.txtComScan.UseVisualStyleBackColor = true;
-            this.txtComScan.Click += new System.EventHandler(this.txtComScan_Click);
+            this.btnComScan.Location = new System.Drawing.Point(10, 40);
+            this.btnComScan.Margin = new System.Windows.Forms.Padding(5, 5, 5, 5);
+            this.btnComScan.Name = "btnComScan";
+            this.btnComScan.Size = new System.Drawing.Size(153, 46);
+            this.btnComScan.TabIndex = 1;
+            this.btnComScan.Text = "Com Scan";
+            this.btnComScan.UseVisualStyleBackColor = true;
+            this.btnComScan.Click += new System.EventHandler(this.btnComScan_Click);
             // 
             // btnOpenClose
             // 
@@ -1019,7 +1019,7 @@ namespace ComTerminal
             this.tabSerial.Controls.Add(this.btnBin);
             this.tabSerial.Controls.Add(this.btnAscii);
             this.tabSerial.Controls.Add(this.lblRate);
-            this.tabSerial.Controls.Add(this.txtComScan);
+            this.tabSerial.Controls.Add(this.btnComScan);
             this.tabSerial.Controls.Add(this.cmbBps);
             this.tabSerial.Controls.Add(this.btnOpenClose);
             this.tabSerial.Controls.Add(this.cmbCom);

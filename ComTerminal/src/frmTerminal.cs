@@ -246,7 +246,7 @@ namespace ComTerminal
             btnTXs.Text = btnText;
         }
 
-        private async void txtComScan_Click(object sender, EventArgs e)
+        private async void btnComScan_Click(object sender, EventArgs e)
         {
             await ComUtil.FindComsAsync();
         }
