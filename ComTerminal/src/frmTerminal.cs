@@ -616,7 +616,7 @@ namespace ComTerminal
             txtWifi_IPlocal.Text = clsCom.ipLocal?.ToString();
             txtWifi_IPmask.Text = clsCom.ipMask?.ToString();
             txtWifi_IPbc.Text = clsCom.ipBroadcast?.ToString();
-            txtWifi_SSID.Text = clsCom.SSID?.ToString();
+            txtWifi_SSID.Text = clsCom.SSID;
 
             // An SSID that does not start with "wDMS" is shown in yellow.
             if (!txtWifi_SSID.Text.StartsWith("wDMS"))    //Checking for wDMS
@@ -624,7 +624,7 @@ namespace ComTerminal
             else
                 txtWifi_SSID.X_Reset();
 
-            txtWifi_BSSID.Text = clsCom.BSSID?.ToString();
+            txtWifi_BSSID.Text = clsCom.BSSID;
 
             // Clearing the items also clears the selection. After each update, SendText sends to
             // every device until items are selected again.
@@ -701,7 +701,7 @@ namespace ComTerminal
             var ssidList = ComUtil.clsWifi.Load(chkWifi_LowSpeedOnly.Checked).lstSSID;
             foreach (var item in ssidList)
             {
-                txtWifi_terminal.AppendText($"{item.Item1}\t{item.Item2}\t{item.Item3}\r\n");
+                txtWifi_terminal.AppendText($"{item.SSID}\t{item.BSSID}\t{item.rssi}\r\n");
             }
             X_tagBtn.X_Reset(btn);
 

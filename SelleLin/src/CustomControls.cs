@@ -126,10 +126,10 @@ namespace SelleLin {
         public TextBox Txt;
 
         public TrackBarExtended() {
-            ValueChanged += trkGain_ValueChanged;
+            ValueChanged += TrackBarExtended_ValueChanged;
         }
 
-        private void trkGain_ValueChanged(object sender, EventArgs e) {
+        private void TrackBarExtended_ValueChanged(object sender, EventArgs e) {
             if (Txt != null) Txt.Text = Value.ToString();
         }
 

@@ -516,8 +516,7 @@ namespace SelleLin
                 }
             }
 
-            int rtnSamples = await this.GetTarget();
-            samples = rtnSamples;
+            samples = await this.GetTarget();
             // Zero samples ends the Sync with an error, which SyncLoop treats as fatal.
             if (samples == 0)
             {
@@ -1251,19 +1250,18 @@ namespace SelleLin
                         {
                             return 8;
                         }
-                        for (int кк = 0; кк < lst.Length; кк += 3) //new point each loop
+                        for (int k = 0; k < lst.Length; k += 3) //new point each loop
                         {
                             clsCalPnt pnt = new clsCalPnt();
 
                             // An unparsable distance becomes NaN rather than an error code.
-                            double dist = Util.strToDbl(lst[кк], double.NaN, double.MinValue, double.MaxValue);
-                            pnt.Distance.Scalar = dist;
+                            pnt.Distance.Scalar = Util.strToDbl(lst[k], double.NaN, double.MinValue, double.MaxValue);
                             pnt.Distance.UOM = uom;
-                            if (!double.TryParse(lst[кк + 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pnt.signal))
+                            if (!double.TryParse(lst[k + 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out pnt.signal))
                             {
                                 return 9;
                             }
-                            if (!int.TryParse(lst[кк + 2], out pnt.snr))
+                            if (!int.TryParse(lst[k + 2], out pnt.snr))
                             {
                                 return 10;
                             }
@@ -1348,7 +1346,7 @@ namespace SelleLin
                     continue;
                 }
                 bool equal;
-                var dKVp = C.dKVprop[fSet.Item1]; //get the key properties. does not need channel
+                var dKVp = C.dKVprop[fSet.key]; //get the key properties. does not need channel
                 switch (dKVp.type)
                 {
                     case E_kVtype.i:
@@ -1790,8 +1788,7 @@ namespace SelleLin
                         {
                             // With RCflag, snrpC is the measured snr as a percentage of the snr
                             // interpolated from the table: snr 400 against snrCal 500 gives 80.
-                            double snrC = x.snr * 100.0 / snrCal;
-                            x.snrpC = snrC;
+                            x.snrpC = x.snr * 100.0 / snrCal;
                         }
                         continue;
                     }

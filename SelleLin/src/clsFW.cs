@@ -242,7 +242,7 @@ namespace SelleLin
                 if (MessageBox.Show("Error at auto-reset\nManual power reset required\nRemove sensor power, press OK, then apply power (off then back on)\nPower reset must be within 8 seconds of pressing OK", "Manual Reset", MessageBoxButtons.OKCancel) == DialogResult.Cancel)
                     return await Finish("", false);
                 txt.AppendText("\r\nWaiting for manual power reset...");    
-                if ((await Com.SendExpect("", BLprefix, 9000)).Item1 == false)
+                if ((await Com.SendExpect("", BLprefix, 9000)).ok == false)
                     return await Finish("sensor not found\r\ncheck connection and power", false);
             }
 
@@ -313,12 +313,12 @@ namespace SelleLin
             Task.Delay(100).Wait();
             // Old receive data is cleared so it can't match BL? before the reboot output arrives.
             Com.ClearRxDirect(); //old data in buffer was not cleared 2/11-2023
-            if ((await Com.SendExpect("", BLprefix, 5000)).Item1 == false)
+            if ((await Com.SendExpect("", BLprefix, 5000)).ok == false)
             {
                 if (MessageBox.Show("Error at auto-reset\nManual power reset required\nPress OK then toggle sensor power (off then back on)\nPower reset must be within 8 seconds of pressing OK", "Manual Reset", MessageBoxButtons.OKCancel) == DialogResult.Cancel)
                     return await Finish("", false);
                 txt1.AppendText("\r\nWaiting for manual power reset...");
-                if ((await Com.SendExpect("", BLprefix, 9000)).Item1 == false)
+                if ((await Com.SendExpect("", BLprefix, 9000)).ok == false)
                     return await Finish("Sensor not found\r\nCheck connection and power", false);
             }
             Task.Delay(100).Wait();
@@ -342,13 +342,11 @@ namespace SelleLin
             for (int pagecnt = 0; pagecnt < pagedatalist.Count(); pagecnt++)
             {
                 //It is necessary to delete the last suffix and put the new one in
-                string temp1 = txt1.Text;
-                txt1.Text = temp1.Substring(0, txt1.Text.Length - strsuffix.Length);
+                txt1.Text = txt1.Text.Substring(0, txt1.Text.Length - strsuffix.Length);
                 strsuffix = "page:" + pagecnt.ToString();
                 txt1.AppendText(strsuffix);
 
-                string  wrt = "/FW page " + pagedatalist[pagecnt].page.ToString() + " data " + pagedatalist[pagecnt].strHex.ToString();
-                Com.WriteLn(wrt);
+                Com.WriteLn("/FW page " + pagedatalist[pagecnt].page.ToString() + " data " + pagedatalist[pagecnt].strHex);
 
                 list = await GetLine(Com, "FW_BL"); 
 

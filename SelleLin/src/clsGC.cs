@@ -15,8 +15,8 @@ public class clsGC {
 		if(comCon != null) { Com.Connect = comCon; }
 		if(!await Com.Open()) { return await Finish("GC Open Fail", false); }
 		// The IDN query is tried twice, each with a 1.5 s wait, before the open counts as failed.
-		if(!(await Com.SendExpect("/idn\n", "idn", 1500)).Item1) {
-			if(!(await Com.SendExpect("/idn\n", "idn", 1500)).Item1) {
+		if(!(await Com.SendExpect("/idn\n", "idn", 1500)).ok) {
+			if(!(await Com.SendExpect("/idn\n", "idn", 1500)).ok) {
 				return await Finish("GC IDN Fail", false);
 			}
 		}
@@ -40,7 +40,6 @@ public class clsGC {
 	public async Task<(int, int)> getND(int avg=1) {
 		int num = 0; int den = 0;
 		if(avg < 1) { avg = 1; }
-		num = 0; den = 0;
 		if (Com.openState != clsCom.E_OpenState.Open) { await Finish("GC not open"); return (num, den); }
 		for(int i=0; i < avg; i++) {
 			Com.WriteLn("/test ND");

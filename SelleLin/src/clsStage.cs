@@ -269,8 +269,7 @@ namespace SelleLin
         /// <returns>return codes are specific for each stage type</returns>
         public async Task<int> GotoDist(double dist, clsUOM.E_UOM uom, bool noContact = false)
         {
-            clsUOM.DistUOM du = new clsUOM.DistUOM(dist, uom);
-            return await GotoDist(du, noContact);
+            return await GotoDist(new clsUOM.DistUOM(dist, uom), noContact);
         }
 
         public async Task<int> GotoDist(clsUOM.DistUOM distUOM,bool noContact=false)

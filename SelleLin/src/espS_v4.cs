@@ -44,7 +44,7 @@ namespace SelleLin
                     serial.Write("update\n");
 
                     // Wait for "Starting firmware update..." ready signal
-                    if (! await WaitForReady(serial, readyTimeout) == true)
+                    if (!await WaitForReady(serial, readyTimeout))
                     {
                         MessageBox.Show("ESP32 did not respond with ready signal.");
                         return false;
@@ -138,7 +138,7 @@ namespace SelleLin
                 Com.Write(MAGIC_KEY);
                 txt.Text = "key sent key\r\n";
                 await Task.Delay(10); //give it a slight delay
-                if ((await Com.SendExpect(MAGIC_KEY, "Start Firmware Update", 5000)).Item1 == false)
+                if ((await Com.SendExpect(MAGIC_KEY, "Start Firmware Update", 5000)).ok == false)
                 { return await Finish("Magic key not read", false); }
 
                 await Task.Delay(500); //give it a delay before starting!!
