@@ -361,7 +361,7 @@ namespace SelleLin
                         if (network.Ssid.ToString() == rtn.strSSID)
                         {
                             rtn.strBSSID = network.Bssid.ToString();
-                            rtn.netGuid = (Guid?)network.InterfaceInfo.Id;
+                            rtn.netGuid = network.InterfaceInfo.Id;
                         }
                      }
                 }
@@ -407,9 +407,6 @@ namespace SelleLin
             /// </summary>
             public static int RSSI(string strSSID)
             {
-                //Find current network versus searched names
-                var enetwork = NativeWifi.EnumerateConnectedNetworkSsids();
-
                 var networks = NativeWifi.EnumerateBssNetworks();
                 int rtn = 0;
 

@@ -2035,7 +2035,7 @@ namespace SelleLin
                             // The signal is a 24-bit unsigned value, low byte first, divided by
                             // 2^20. Raw 0x180000 (1572864) gives a signal of 1.5.
                             uint raw = bA[idx] | (uint)bA[idx + 1] << 8 | (uint)bA[idx + 2] << 16;
-                            chA[i].signal = (float)raw / 1048576f;
+                            chA[i].signal = raw / 1048576f;
                             idx += 3;
                         }
                         if ((Tfmt & 8) != 0)
